@@ -1,0 +1,66 @@
+using UnityEngine;
+
+/// <summary>
+/// Fades the source's volume by the player's distance measured only along axis.
+/// </summary>
+public class AxisControlledVolume : MonoBehaviour {
+
+	//check to see how far it's away from the player on the correct axis 
+	//then set volume accordingly
+	
+	public AudioSource audioSource;
+	Transform player;
+	
+	public float minDist = 10;
+	public float maxDist = 100;
+	
+	public Vector3 axis = Vector3.right;
+	
+	float maxVolume = 1;
+	
+	void Start(){
+		if(audioSource == null){ audioSource = GetComponent<AudioSource>(); }
+		// The inspector volume becomes the loudest level, so set it before play starts.
+		maxVolume = audioSource.volume;
+		ValidatePlayer();
+	}
+	
+	
+	bool ValidatePlayer(){
+		if(player == null){
+			// Looked up every frame until found, so a late-spawning player still gets picked up.
+			player = Player.GetPlayer().transform;
+		}
+		return player != null;
+	}
+	
+	void Update(){
+		
+		if(ValidatePlayer()){
+			
+			Vector3 dif = transform.position - player.position;
+			
+			float dist = MyMath.multiplyVectors(dif, axis).magnitude;
+			
+			// Below minDist the volume is not full: with min 10 and max 100, dist 10 gives (1 -
+			// 10/90) = 0.89 of maxVolume.
+			dist = Mathf.Clamp(dist, minDist, maxDist);
+			
+			// Reaches zero once dist reaches maxDist-minDist; equal min and max divides by zero.
+			float volume = (1-Mathf.Clamp01(dist/(maxDist-minDist))) * maxVolume;
+			
+			audioSource.volume = volume;
+			
+		}
+		
+	}
+	
+	void OnDrawGizmos(){
+		Gizmos.color = Color.white;
+		Vector3 point = transform.position + Vector3.up*4;
+		Gizmos.DrawLine(point - axis * maxDist, point + axis * maxDist);
+		Gizmos.color = Color.blue;
+		Gizmos.DrawLine(point - axis * minDist, point + axis * minDist);
+	}
+	
+}
