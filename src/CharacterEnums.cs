@@ -1,9 +1,5 @@
 using UnityEngine;
 
-public enum ConditionCheck{
-  and,
-  or
-}
 public enum CompletionTypes{ 
   perpetual,
   timeLimit,
@@ -18,6 +14,17 @@ public enum MotionTypes{
   Approach_Timed,
   Sin,
   Sin_Timed
+}
+
+public enum TargetCondition{
+  equal,
+  lessThanOrEqual,
+  greaterThanOrEqual
+}
+
+public enum ThresholdCondition{
+  withinThreshold,
+  outOfThreshold
 }
 
 public enum BeastState{

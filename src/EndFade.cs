@@ -29,7 +29,7 @@ public class EndFade : CanvasFade {
 	/// <summary>
 	/// Entering clear or solid records the time that starts that state's wait.
 	/// </summary>
-	internal override void SetState(FadeState setAs) {
+	protected override void SetState(FadeState setAs) {
 		FadeState lastState = fState;
 		fState = setAs;
 
@@ -46,7 +46,7 @@ public class EndFade : CanvasFade {
 		return;
 	}
 
-	internal override void RunState() {
+	protected override void RunState() {
 		switch(fState) {
 			case FadeState.fadingIn:
 				base.Fade(1, fadeInRate, FadeState.solid);

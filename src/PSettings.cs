@@ -64,7 +64,7 @@ public class PSettings : ScriptableObject
 		}
 	}
 
-	public void GuessFilledTileSettings(Bounds meshBounds, Transform transform)
+	public void GuessFilledTileSettings(UnityEngine.Bounds meshBounds, Transform transform)
 	{
 		ValidateFilledArray(true);
 		// Footprint comes from the mesh size in world units; e.g. a size of (2.4, 1, -1.6) becomes

@@ -163,7 +163,7 @@ public class Player : MBehaviour
         cEyes.StartFeelingSleepy(this);
         return cEyes;
     }
-    public CanvasEyes StopFeelingSleepy(bool setPlayerTranstion)
+    public CanvasEyes StopFeelingSleepy(bool setPlayerTranstion = true)
     {
         cEyes.StopFeelingSleepy(setPlayerTranstion);
         return cEyes;

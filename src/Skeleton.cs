@@ -33,7 +33,7 @@ public class Skeleton : Pickup
 
     internal override void HideSelf()
     {
-        SpriteRenderer sr = GetComponentInChildren<SpriteRenderer>(transform);
+        SpriteRenderer sr = GetComponentInChildren<SpriteRenderer>();
         sr.enabled = false;
     }
 
