@@ -134,6 +134,14 @@ public class Eye : MBehaviour
 
     public void ClearEffects()
     {
+        if (revealEffects != null)
+        {
+            EffectManager.RemoveEffects(revealEffects);
+        }
+        if (hideEffects != null)
+        {
+            EffectManager.RemoveEffects(hideEffects);
+        }
     } 
 
     // Update is called once per frame

@@ -60,10 +60,16 @@ public class Interactable : MBehaviour
 
     public virtual void StartHighlight()
     {
+        isHighlighted = true;
+        targetAlpha = defaultAlpha;
+        setValue = true;
     }
 
     public virtual void StopHighlight()
     {
+        isHighlighted = false;
+        targetAlpha = 0f;
+        setValue = true;
     }
 
     internal virtual void MakeInvalid()
@@ -80,6 +86,12 @@ public class Interactable : MBehaviour
 
     void Empty()
     {
+    }
+
+    void LateUpdate()
+    {
+        if (HighlightUpdate != null)
+            HighlightUpdate();
     }
 
     internal bool isPlayer(Collider other)

@@ -16,6 +16,8 @@ public abstract class GameTest
 		dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dataPath);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+		SaveLoad.saveSlots.Clear();
+		Slot.current = new Slot();
 	}
 
 	protected static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(); }

@@ -22,7 +22,7 @@ namespace UnityEngine
 			foreach (Type t in Lifecycle.Lineage(type))
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly || f.IsNotSerialized || !Serializable(f.FieldType)) continue;
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !Serializable(f.FieldType)) continue;
 					if (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) list.Add(f);
 				}
 			return fieldCache[type] = list.ToArray();
@@ -227,7 +227,7 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
-		internal static void Reset() { }
+		internal static void Reset() { cache.Clear(); Serializer.ResetArt(); }
 
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		/// <summary>Reads Resources/path.json beside the program once and keeps the asset out of the scene.</summary>
