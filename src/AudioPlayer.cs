@@ -236,9 +236,9 @@ public class AudioPlayer : MonoBehaviour
                 DelayedSound dSound = clipDelayedSounds[i];
                 if (dSound.priorClip == audioSrc.clip)
                 {
+                    RemoveDelay(i, ref clipDelayedSounds, CheckClipDelays);
                     PlaySound(dSound.clip, dSound.volume, dSound.delay);
                     audioSrc.loop = dSound.looping;
-                    RemoveDelay(i, ref clipDelayedSounds, CheckClipDelays);
                     // Only one sound per frame; the break also avoids reading the list after a
                     // removal.
                     break;

@@ -127,6 +127,6 @@ namespace UnityEngine.SceneManagement
 			sceneLoaded?.Invoke(active, LoadSceneMode.Single);
 		}
 
-		internal static void Reset() { pending = null; sceneLoaded = null; active = new Scene { name = "" }; }
+		internal static void Reset() { pending = null; sceneLoaded = null; builders.Clear(); active = new Scene { name = "" }; }
 	}
 }

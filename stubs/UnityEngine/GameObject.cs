@@ -204,7 +204,10 @@ namespace UnityEngine
 		{
 			while (!done && stack.Count > 0)
 			{
-				if (!stack.Peek().MoveNext()) { stack.Pop(); continue; }
+				bool more;
+				try { more = stack.Peek().MoveNext(); }
+				catch (Exception e) { Debug.LogError(e); break; }
+				if (!more) { stack.Pop(); continue; }
 				object y = stack.Peek().Current;
 				if (y is WaitForSeconds w) resumeAt = Time.time + w.seconds;
 				else if (y is System.Collections.IEnumerator nested) { stack.Push(nested); continue; }

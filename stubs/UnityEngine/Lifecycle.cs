@@ -40,8 +40,9 @@ namespace UnityEngine
 			MethodInfo m = Find(target.GetType(), name, argType ?? arg?.GetType());
 			if (m == null) return;
 			object result;
+			// As in the engine, an exception in a script is logged and the frame goes on.
 			try { result = m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg }); }
-			catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+			catch (TargetInvocationException e) { Debug.LogError(e.InnerException); return; }
 			if (result is System.Collections.IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
 		}
 

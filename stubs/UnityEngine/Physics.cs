@@ -199,7 +199,7 @@ namespace UnityEngine
 				}
 			foreach (var pair in overlapping)
 				SendTrigger(pair, triggers.Contains(pair) || triggers.Contains((pair.Item2, pair.Item1)) ? "OnTriggerStay" : "OnTriggerEnter");
-			foreach (var pair in triggers.Where(p => !overlapping.Contains(p)).ToList())
+			foreach (var pair in triggers.Where(p => !overlapping.Contains(p) && !p.Item1.destroyed && !p.Item2.destroyed).ToList())
 				SendTrigger(pair, "OnTriggerExit");
 			triggers = overlapping;
 		}
