@@ -425,9 +425,9 @@ public class Layer : MonoBehaviour
         add.SetTerrainType(t.terrainType);
         add.meshSet = meshSet;
         add.tileType = tileType;
-        add.isReplacement = asReplacement;
 
         AddTile(oldCoords.x, oldCoords.z, add);
+        add.isReplacement = asReplacement;
         return add;
     }
     public void RefreshTile(int tileX, int tileZ)

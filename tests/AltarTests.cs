@@ -368,17 +368,18 @@ public class AltarTests : GameTest
 	{
 		Kid kid = Level.Kid(Vector3.zero);
 		Altar altar = Level.Altar<Altar>(4);
-		GooCollectionTrigger grave = Level.Grave(altar, new Vector3(0, 0.5f, 0), 1);
-		Skeleton duck = Level.Item<Skeleton>(new Vector3(0.5f, 0.25f, 0), true);
-		Skeleton bone = Level.Item<Skeleton>(new Vector3(-0.5f, 0.25f, 0));
-		bone.priority = 1;
-		HellCollectionTrigger prism = Level.Prism(altar, new Vector3(10, 0.5f, 0), PaintingProgress.cat);
+		GooCollectionTrigger grave = Level.Grave(altar, new Vector3(5, 0.5f, 0), 1);
+		Skeleton duck = Level.Item<Skeleton>(new Vector3(5.5f, 0.25f, 0), true);
+		Skeleton bone = Level.Item<Skeleton>(new Vector3(0.5f, 0.25f, 0));
+		Level.Prism(altar, new Vector3(10, 0.5f, 0), PaintingProgress.cat);
 		Painting cactus = Level.Painting("Cactus", new Vector3(10, 1, 0));
 		Frames(2);
 		Input.SetButton("Special", true);
 		Frames(20);
 		Assert.Equal(bone, kid.GetHeldObject());
-		Assert.True(duck.isValid, "duck"); Assert.True(bone.isValid, "bone"); Assert.True(cactus.isValid, "cactus");
+		kid.transform.position = new Vector3(5, 0, 0);
+		Frames(10);
+		Assert.True(duck.isValid && bone.isValid && cactus.isValid);
 		Assert.False(grave.isCollected);
 
 		Input.SetButton("Special", false);

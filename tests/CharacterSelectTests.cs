@@ -54,6 +54,7 @@ public class CharacterSelectTests : GameTest
 	public void TouchingAnUnlockSphereSavesTheUnlockAndSwapsThePlayer()
 	{
 		CharacterSelect.Load(true);
+		Debug.logged += m => System.Console.WriteLine("LOG " + m);
 		UnlockSphere sphere = Make<UnlockSphere>(new Vector3(3, 0.5f, 0));
 		sphere.gameObject.AddComponent<SphereCollider>().isTrigger = true;
 		sphere.unlock = Unlocks.duck;

@@ -7,9 +7,23 @@ using Xunit;
 public abstract class LevelTest : GameTest, IDisposable
 {
 	static GameObject shelf;
+	readonly System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
 
-	protected LevelTest() { EffectManager.defaultBools = new AddDefaults(); }
-	public void Dispose() { EffectManager.defaultBools = new AddDefaults(); }
+	protected LevelTest()
+	{
+		EffectManager.defaultBools = new AddDefaults();
+		Debug.logged += Logged;
+	}
+
+	void Logged(string message) { if (message != null && message.Contains("Exception")) errors.Add(message); }
+
+	/// <summary>A script that threw during the frames fails the test.</summary>
+	public void Dispose()
+	{
+		Debug.logged -= Logged;
+		EffectManager.defaultBools = new AddDefaults();
+		Assert.Empty(errors);
+	}
 
 	protected static Kid SpawnKid(Vector3 at)
 	{

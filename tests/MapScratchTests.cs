@@ -31,19 +31,18 @@ public class MapScratchTests : GameTest
 		Map map = new GameObject("Map").AddComponent<Map>();
 		map.Initialize();
 		map.AddTilesAt(5, 5, 0, 1);
-		Dump(map);
 		map.SetLayer(1);
-		o.WriteLine("layers " + map.layers.Count);
-		map.AddTilesAt(5, 5, 1, 1);
+		map.AddTilesAt(5, 5, 1, 0);
+		o.WriteLine("layers " + map.layers.Count + " active " + map.activeLayer.index);
+		o.WriteLine("crop loss 6,6 " + map.WillCropHaveLoss(6, 6) + " 7,7 " + map.WillCropHaveLoss(7, 7) + " 5,40 " + map.WillCropHaveLoss(5, 40));
+		o.WriteLine("nudge loss " + map.WillNudgeHaveLoss(33, 0, 0) + map.WillNudgeHaveLoss(34, 0, 0) + map.WillNudgeHaveLoss(0, 0, -4) + map.WillNudgeHaveLoss(0, 0, -5) + map.WillNudgeHaveLoss(0, -1, 0));
+		map.Nudge(1, 0, 2);
 		Dump(map);
-		map.SetLayer(3);
-		o.WriteLine("layers " + map.layers.Count);
-		map.AddTilesAt(5, 5, 3, 0);
+		map.Nudge(0, 1, 0);
+		o.WriteLine("layers " + map.layers.Count + " active " + map.activeLayer.index);
 		Dump(map);
-		try { map.RefreshTile(5, 5, 0, false); o.WriteLine("refresh ok"); } catch (Exception e) { o.WriteLine(e.ToString()); }
-		try { map.RefreshAllTiles(); o.WriteLine("refreshall ok"); } catch (Exception e) { o.WriteLine(e.ToString()); }
-		Dump(map);
-		map.RemoveTileArea(4, 5, 0, 0);
+		map.Nudge(0, -1, 0);
+		o.WriteLine("layers " + map.layers.Count + " active " + map.activeLayer.index);
 		Dump(map);
 	}
 }

@@ -59,7 +59,7 @@ public class PhysicsZoneTests : GameTest
 		Frames(60);
 		Assert.False(crate);
 		Assert.True(kid);
-		Assert.True(kid.transform.position.y < 2.5f);
+		Assert.True(kid.transform.position.y < 1.5f);
 	}
 
 	[Fact]
@@ -72,6 +72,7 @@ public class PhysicsZoneTests : GameTest
 		Frames(30);
 		Assert.True(a.isKinematic && b.isKinematic && !free.isKinematic);
 		Assert.True(a.position == Vector3.zero && free.position == new Vector3(-10, -0.5f, 0));
+		// Waking gives back the velocities kept at SleepAll, not the ones the bodies hold now.
 		a.velocity = b.velocity = free.velocity = Vector3.zero;
 		Rigidbodies.WakeUpAll();
 		Assert.True(!a.isKinematic && a.velocity == Vector3.up && b.velocity == Vector3.forward * 2);
