@@ -93,6 +93,14 @@ public class MapMerger
 			{
 				triangles[i] = replaceWith;
 			}
+			else
+			{
+				// Indices past a removed vertex move down with the vertices behind it.
+				int shift = 0;
+				foreach (int r in replaceIndices)
+					if (r < triangles[i]) shift++;
+				triangles[i] -= shift;
+			}
 		}
 	}
 

@@ -38,7 +38,7 @@ public class PlayerSpawner : MonoBehaviour {
                 // transform.
                 Matrix4x4 gizmosMatrix = Gizmos.matrix;
                 Gizmos.matrix = Matrix4x4.TRS(transform.position + cameraOffset, Quaternion.Euler(cameraEuler), Vector3.one);
-                Gizmos.DrawFrustum(transform.position + cameraOffset, c.fieldOfView, c.farClipPlane, c.nearClipPlane, c.aspect);
+                Gizmos.DrawFrustum(Vector3.zero, c.fieldOfView, c.farClipPlane, c.nearClipPlane, c.aspect);
                 Gizmos.matrix = gizmosMatrix;
             }
         }

@@ -362,7 +362,7 @@ public class CreatureTests : LevelTest
 		Assert.Equal(Vector3.right * 10, beast.transform.Find("Iris").GetComponent<Wobble>().magnitude);
 		Assert.NotEqual(0f, beast.transform.Find("Fangs/Fang").localPosition.z);
 		kid.transform.position = Vector3.zero;
-		Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Hell", 120);
+		Assert.InRange(Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Hell", 120), 1, 119);
 		Assert.Equal("Death", TransferData.arriveAt);
 		Assert.True(kid && kid.GetComponent<Devoured>() == null);
 	}

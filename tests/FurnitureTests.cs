@@ -27,6 +27,7 @@ public class FurnitureTests : LevelTest
 		Frames(60);
 		Assert.True(Lid() < 500);
 		Until(() => SceneManager.GetActiveScene().name == "graveyard");
+		Assert.Equal("graveyard", SceneManager.GetActiveScene().name);
 		Assert.Equal("WakePoint", TransferData.arriveAt);
 		Assert.Equal(-75, Lid());
 	}
@@ -129,7 +130,7 @@ public class FurnitureTests : LevelTest
 		door.openFor = 2;
 		door.isLocked = locked;
 		GameObject portal = Child(frame, "Portal");
-		Sounds(portal, "portal_hum");
+		Sounds(portal, "portal_hum").audioSrc.loop = true;
 		GameObject bit = Child(portal, "Bit", typeof(Teleporter));
 		bit.transform.position = Vector3.right * 20;
 		Trigger(bit, 1).enabled = bit.GetComponent<Teleporter>().enabled = false;
@@ -150,6 +151,7 @@ public class FurnitureTests : LevelTest
 		Assert.True(portal.transform.parent.GetComponent<AudioSource>().isPlaying);
 		Frames(80);
 		Assert.False(door.isOpen || portal.enabled || portal.GetComponent<BoxCollider>().enabled);
+		Assert.False(portal.transform.parent.GetComponent<AudioSource>().isPlaying);
 		Assert.Equal(45, door.transform.localEulerAngles.y, 1);
 		Assert.Equal("Door_Close", door.audioPlayer.audioSrc.clip.name);
 	}

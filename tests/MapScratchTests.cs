@@ -31,18 +31,23 @@ public class MapScratchTests : GameTest
 		Map map = new GameObject("Map").AddComponent<Map>();
 		map.Initialize();
 		map.AddTilesAt(5, 5, 0, 1);
-		map.SetLayer(1);
-		map.AddTilesAt(5, 5, 1, 0);
-		o.WriteLine("layers " + map.layers.Count + " active " + map.activeLayer.index);
-		o.WriteLine("crop loss 6,6 " + map.WillCropHaveLoss(6, 6) + " 7,7 " + map.WillCropHaveLoss(7, 7) + " 5,40 " + map.WillCropHaveLoss(5, 40));
-		o.WriteLine("nudge loss " + map.WillNudgeHaveLoss(33, 0, 0) + map.WillNudgeHaveLoss(34, 0, 0) + map.WillNudgeHaveLoss(0, 0, -4) + map.WillNudgeHaveLoss(0, 0, -5) + map.WillNudgeHaveLoss(0, -1, 0));
-		map.Nudge(1, 0, 2);
+		MapMerger.objectName = "Merged map";
+		try { MapMerger.Merge(map); } catch (Exception e) { o.WriteLine(e.ToString()); }
+		GameObject g = GameObject.Find("Merged map");
+		o.WriteLine("merged " + (g == null ? "none" : g.GetComponent<MeshFilter>().sharedMesh.vertexCount + " tris " + g.GetComponent<MeshFilter>().sharedMesh.triangles.Length + " max " + g.GetComponent<MeshFilter>().sharedMesh.triangles.Max()));
+		Mesh cube = Resources.Load<GameObject>("Tiles/Tile").GetComponent<MeshFilter>().sharedMesh;
+		GameObject pg = new GameObject("Bench");
+		pg.transform.localScale = new Vector3(2, 1, 1);
+		pg.AddComponent<MeshFilter>().sharedMesh = cube;
+		Placeable p = pg.AddComponent<Placeable>();
+		PSettings st = p.CreateSettings();
+		o.WriteLine("settings " + st.width + "x" + st.depth + " center " + st.center + " uid '" + st.uid + "' filled " + st.filledTiles.Length + "," + st.filledTiles[0].Length);
+		map.AddPlaceable(p, new Vector3(5.5f, 0, 5.5f), Quaternion.identity, 0);
+		map.FillSpots(st, p, new Vector3(5.5f, 0, 5.5f), Quaternion.identity, map.layers[0]);
 		Dump(map);
-		map.Nudge(0, 1, 0);
-		o.WriteLine("layers " + map.layers.Count + " active " + map.activeLayer.index);
-		Dump(map);
-		map.Nudge(0, -1, 0);
-		o.WriteLine("layers " + map.layers.Count + " active " + map.activeLayer.index);
-		Dump(map);
+		for (int x = 3; x < 8; x++) o.WriteLine(x + ": " + (map.layers[0].GetObject(x, 5) == p));
+		o.WriteLine("pos " + p.transform.position + " coords " + p.coords.x + "," + p.coords.z);
+		map.RemovePlaceable(p);
+		for (int x = 3; x < 8; x++) o.WriteLine(x + ": " + map.layers[0].GetObject(x, 5));
 	}
 }

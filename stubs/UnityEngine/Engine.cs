@@ -79,16 +79,22 @@ namespace UnityEngine
 			Screen.fullScreen = true; Cursor.lockState = CursorLockMode.None;
 		}
 
-		/// <summary>What the editor's scene view does: OnDrawGizmos and OnDrawGizmosSelected to every script.</summary>
-		public static void DrawGizmos()
+		/// <summary>What the editor's scene view does: OnDrawGizmos and OnDrawGizmosSelected to every script;
+		/// in edit mode Application.isPlaying is false meanwhile.</summary>
+		public static void DrawGizmos(bool editMode = false)
 		{
-			foreach (GameObject go in sceneObjects.ToArray())
-				foreach (Component c in go.components.ToArray())
-					if (c is Behaviour b && !b.destroyed)
-					{
-						Lifecycle.Send(b, "OnDrawGizmos");
-						Lifecycle.Send(b, "OnDrawGizmosSelected");
-					}
+			Application.isPlaying = !editMode;
+			try
+			{
+				foreach (GameObject go in sceneObjects.ToArray())
+					foreach (Component c in go.components.ToArray())
+						if (c is Behaviour b && !b.destroyed)
+						{
+							Lifecycle.Send(b, "OnDrawGizmos");
+							Lifecycle.Send(b, "OnDrawGizmosSelected");
+						}
+			}
+			finally { Application.isPlaying = true; }
 		}
 	}
 }

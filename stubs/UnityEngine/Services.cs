@@ -80,7 +80,8 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public static bool isPlaying { get { return true; } }
+		/// <summary>False only while Engine.DrawGizmos draws the scene view in edit mode.</summary>
+		public static bool isPlaying { get; internal set; } = true;
 		public static bool isEditor { get { return false; } }
 		public static bool quitRequested { get; internal set; }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }

@@ -37,9 +37,13 @@ namespace UnityEngine
 			Vector3 pos = position, scale = lossyScale;
 			Quaternion rot = rotation;
 			bool wasActive = gameObject.activeInHierarchy;
-			if (_parent != null) _parent.children.Remove(this);
-			_parent = p;
-			if (p != null) p.children.Add(this);
+			if (p != _parent)
+			{
+				// As in the engine, the same parent again keeps the sibling order.
+				if (_parent != null) _parent.children.Remove(this);
+				_parent = p;
+				if (p != null) p.children.Add(this);
+			}
 			if (worldPositionStays)
 			{
 				position = pos; rotation = rot;
