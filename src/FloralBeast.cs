@@ -68,9 +68,7 @@ public class FloralBeast : MonoBehaviour {
 			if (trespasser == player.rig) {
 				player.DreamFadeIn(true, "Hell", "Death", true);
 				player.rig.velocity *= 0.5f;
-			} else if (trespasser.transform.parent != null) 
-				Devour(trespasser, trespasser.transform.parent.gameObject);
-			else 
+			} else 
 				Devour(trespasser, trespasser.gameObject);
 		}
 	}

@@ -592,7 +592,7 @@ public class Layer : MonoBehaviour
     }
     public void RemoveTiles(List<MapObject> tiles, bool ignoreBounds = false)
     {
-        foreach (MapObject o in tiles)
+        foreach (MapObject o in tiles.ToArray())
         {
             RemoveTile(o, ignoreBounds);
         }

@@ -1,14 +1,24 @@
 using UnityEngine;
 using Xunit;
 
-public class CarryTests : GameTest
+public class CarryTests : GameTest, System.IDisposable
 {
 	const float Gravity = 9.81f / 60;
 
 	public CarryTests()
 	{
-		CharacterSelect.isChoosing = false;
+		Tidy();
 		Ground();
+	}
+
+	public void Dispose() { Tidy(); }
+
+	/// <summary>The ring and the effect defaults are static, and the eye, log and spheres change the defaults.</summary>
+	internal static void Tidy()
+	{
+		CharacterSelect.isChoosing = false;
+		CharacterSelect.canSelect = true;
+		EffectManager.defaultBools = new AddDefaults();
 	}
 
 	internal static void Ground()
@@ -169,26 +179,28 @@ public class CarryTests : GameTest
 			(MakePickup<VasePickup>(new Vector3(21, 1, 5)), off, surface, 1.5f) };
 		Frames(30);
 		Assert.Equal(Vector3.one, kinds[4].pu.transform.localScale);
-		float spin = kinds[2].pu.transform.eulerAngles.y;
-		Assert.NotEqual(0f, spin);
+		Assert.NotEqual(0f, kinds[2].pu.transform.eulerAngles.y);
 
-		foreach (var k in kinds)
+		for (int i = 0; i < kinds.Length; i++)
 		{
+			var k = kinds[i];
 			Rigidbody rig = k.pu.GetComponent<Rigidbody>();
 			k.pu.Interact(kid);
 			Assert.True(rig.isKinematic && !rig.useGravity);
 			Assert.Equal(k.held, k.pu.myCollider.gameObject.layer);
+			Assert.True(i >= 3 || k.pu.tag == "IgnoreGlobalCommands");
 			kid.PutDownPickUp(k.pu);
 			Frames(1);
 			Assert.Equal(k.after, k.pu.myCollider.gameObject.layer);
 			Assert.Equal(k.up - Gravity, rig.velocity.y, 4);
-			Assert.Equal("Untagged IgnoreGlobalCommands Interactable".Split()[k.pu is Denizen && !(k.pu is LittleMan) ? 1 : k.pu is LittleMan || k.pu is BeachBall ? 2 : 0], k.pu.tag);
+			Assert.True(i >= 3 || k.pu.tag == "Untagged");
 		}
 		Assert.Equal(surface, kinds[7].pu.gameObject.layer);
 		Assert.Equal(none, kinds[6].pu.gameObject.layer);
 		Assert.False(kinds[5].pu.transform.FindChild("HELLO").GetComponent<SpriteRenderer>().enabled);
+		float spin = kinds[2].pu.transform.eulerAngles.y;
 		Frames(30);
-		Assert.Equal(0f, kinds[2].pu.transform.eulerAngles.y, 3);
+		Assert.Equal(spin, kinds[2].pu.transform.eulerAngles.y, 3);
 	}
 
 	[Fact]

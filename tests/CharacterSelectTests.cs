@@ -1,25 +1,30 @@
 using UnityEngine;
 using Xunit;
 
-public class CharacterSelectTests : GameTest
+public class CharacterSelectTests : GameTest, System.IDisposable
 {
 	public CharacterSelectTests()
 	{
-		CharacterSelect.isChoosing = false;
-		SaveLoad.saveSlots.Clear();
-		Slot.current = new Slot();
-		BoxCollider ground = Make<BoxCollider>(new Vector3(0, -0.5f, 0), "Ground");
-		ground.size = new Vector3(40, 1, 40);
-		ground.gameObject.layer = LayerMask.NameToLayer("Surface");
+		CarryTests.Tidy();
+		CarryTests.Ground();
 	}
 
-	static void Press(string button, float axis = 0)
+	public void Dispose() { CarryTests.Tidy(); }
+
+	static Player Open(Unlocks unlocks)
 	{
-		Input.SetAxis(button, axis);
-		Input.SetButton(button, true);
-		Frames(1);
-		Input.SetButton(button, false);
-		Frames(1);
+		Slot.current.unlockedCharacters = unlocks;
+		CharacterSelect.Load(true);
+		Player kid = CarryTests.Spawn("KidPrefab", Vector3.zero);
+		Frames(40);
+		CarryTests.Press("SelectCharacter", 1);
+		return kid;
+	}
+
+	static int ActiveSphere()
+	{
+		SelectSphere[] ring = Object.FindObjectsOfType<SelectSphere>();
+		return System.Array.FindIndex(ring, s => s.GetComponent<Renderer>().material.GetFloat("_Rate") == 1);
 	}
 
 	[Fact]
@@ -28,33 +33,63 @@ public class CharacterSelectTests : GameTest
 		Slot.current.unlockedCharacters |= Unlocks.duck;
 		CharacterSelect.Load(true);
 		Player kid = CarryTests.Spawn("KidPrefab", Vector3.zero);
+		FollowQ followers = kid.gameObject.AddComponent<FollowQ>();
 		Skeleton bone = CarryTests.MakePickup<Skeleton>(new Vector3(1, 0.5f, 0));
 		Rigidbody ball = Make<Rigidbody>(new Vector3(5, 3, 0), "Ball");
+		ball.useGravity = false;
+		ball.velocity = Vector3.forward;
 		Frames(40);
-		Press("Special");
-		Assert.Same(bone, kid.GetHeldObject());
-		System.Console.WriteLine("ball v " + ball.velocity);
+		CarryTests.Press("Special");
+		Effect[] eyeEffects = kid.GetComponentsInChildren<Effect>();
+		Assert.NotEmpty(eyeEffects);
 
-		Press("SelectCharacter", 1);
-		Assert.True(CharacterSelect.isShowing);
-		Assert.True(CharacterSelect.isChoosing);
+		CarryTests.Press("SelectCharacter", 1);
+		Assert.True(CharacterSelect.isShowing && CharacterSelect.isChoosing);
+		Assert.Equal(3, Object.FindObjectsOfType<SelectSphere>().Length);
+		Assert.Equal(0, ActiveSphere());
 		Assert.True(ball.isKinematic);
-		Press("SelectCharacter", -1);
-		Press("Special");
-		Frames(60);
-		Player now = Player.GetPlayer();
-		System.Console.WriteLine("now " + now + " kid alive " + (bool)kid);
-		Assert.IsType<Duck>(now);
-		Assert.Same(bone, now.GetHeldObject());
+		CarryTests.Press("SelectCharacter", -1);
+		Assert.Equal(1, ActiveSphere());
+		CarryTests.Press("Special");
+		while (Player.GetPlayer() == kid) Frames(1);
+
+		Player duck = Player.GetPlayer();
+		Assert.IsType<Duck>(duck);
+		Assert.Same(bone, duck.GetHeldObject());
+		Assert.Same(duck.transform.Find("HoldTransform"), bone.transform.parent);
+		Assert.Same(duck.transform, duck.cam.target);
+		Assert.Same(followers.followers, duck.GetComponent<FollowQ>().followers);
 		Assert.False(ball.isKinematic);
-		System.Console.WriteLine("ball v " + ball.velocity);
+		Assert.Equal(Vector3.forward, ball.velocity);
+		Assert.All(eyeEffects, e => Assert.False(EffectManager.RemoveEffect(e)));
+	}
+
+	[Fact]
+	public void TheRingWrapsAroundBothWays()
+	{
+		Open(Unlocks.kid | Unlocks.duck | Unlocks.house);
+		CarryTests.Press("SelectCharacter", 1);
+		Assert.Equal(2, ActiveSphere());
+		CarryTests.Press("SelectCharacter", -1);
+		Assert.Equal(0, ActiveSphere());
+	}
+
+	[Fact]
+	public void ChoosingTheCharacterInPlayKeepsItAndWakesBodies()
+	{
+		Player kid = Open(Unlocks.kid | Unlocks.house);
+		Assert.True(kid.rig.isKinematic);
+		CarryTests.Press("Special");
+		Frames(60);
+		Assert.Same(kid, Player.GetPlayer());
+		Assert.False(CharacterSelect.isChoosing || CharacterSelect.isShowing);
+		Assert.False(kid.rig.isKinematic);
 	}
 
 	[Fact]
 	public void TouchingAnUnlockSphereSavesTheUnlockAndSwapsThePlayer()
 	{
 		CharacterSelect.Load(true);
-		Debug.logged += m => System.Console.WriteLine("LOG " + m);
 		UnlockSphere sphere = Make<UnlockSphere>(new Vector3(3, 0.5f, 0));
 		sphere.gameObject.AddComponent<SphereCollider>().isTrigger = true;
 		sphere.unlock = Unlocks.duck;
@@ -64,13 +99,14 @@ public class CharacterSelectTests : GameTest
 		Player kid = CarryTests.Spawn("KidPrefab", Vector3.zero);
 		Frames(5);
 		kid.transform.position = new Vector3(3, 0, 0);
-		for (int i = 0; i < 60; i++) { try { Frames(1); } catch (System.Exception ex) { System.Console.WriteLine("EX " + ex);
-			var f = typeof(Physics).GetField("triggers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-			foreach (var p in (System.Collections.Generic.HashSet<(Collider, Collider)>)f.GetValue(null)) System.Console.WriteLine("pair " + i + " " + p.Item1.GetType() + " " + ((bool)p.Item1) + " " + p.Item1.name + "/" + (p.Item1.gameObject == null) + " " + p.Item2.name + "/" + (p.Item2.gameObject == null));
-			throw; } }
-		System.Console.WriteLine("player " + Player.GetPlayer() + " sphere " + (bool)sphere + " kid " + (bool)kid);
+		Frames(60);
+
+		Assert.IsType<Duck>(Player.GetPlayer());
+		Assert.False(sphere);
+		Assert.False(kid);
+		Assert.Contains(CharacterSelect.unlockedPlayers, p => p is Duck);
 		Slot.current = new Slot();
 		Assert.True(SaveLoad.Load());
-		System.Console.WriteLine(Slot.current.unlockedCharacters);
+		Assert.Equal(Unlocks.kid | Unlocks.duck | Unlocks.house, Slot.current.unlockedCharacters);
 	}
 }

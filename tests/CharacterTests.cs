@@ -1,55 +1,46 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 public class CharacterTests : GameTest
 {
+	readonly BoxCollider ground;
+
 	public CharacterTests()
 	{
 		CharacterSelect.isChoosing = false;
-		BoxCollider ground = Make<BoxCollider>(new Vector3(0, -0.5f, 0), "Ground");
-		ground.size = new Vector3(100, 1, 100);
-		ground.gameObject.layer = LayerMask.NameToLayer("Surface");
+		ground = Surface(new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
 	}
 
-	static Player Spawn(string prefab, Vector3 at)
+	static BoxCollider Surface(Vector3 at, Vector3 size)
+	{
+		BoxCollider box = Make<BoxCollider>(at, "Ground");
+		box.size = size;
+		box.gameObject.layer = LayerMask.NameToLayer("Surface");
+		return box;
+	}
+
+	/// <summary>As a scene start does it: a spawner with the prefab and the camera prefab.</summary>
+	static T Spawn<T>(string prefab, Vector3 at) where T : Player
 	{
 		PlayerSpawner spawner = Make<PlayerSpawner>(at);
 		spawner.playerPrefab = Resources.Load<GameObject>("Players/" + prefab).GetComponent<Player>();
 		spawner.cameraPrefab = Resources.Load<GameObject>("Players/CameraPrefab").GetComponent<PlayerCamera>();
-		spawner.cameraOffset = new Vector3(0, 4, -10);
+		spawner.cameraOffset = new Vector3(0, 4, -12);
 		spawner.Spawn();
-		return Player.GetPlayer();
+		return (T)Player.GetPlayer();
 	}
 
-	[Theory]
-	[InlineData("KidPrefab")]
-	[InlineData("DuckPrefab")]
-	[InlineData("OldFellaPrefab")]
-	[InlineData("SpheroidPrefab")]
-	[InlineData("LanternaPrefab")]
-	[InlineData("HousePrefab")]
-	public void ExploreWalk(string name)
+	static void Press(string button)
 	{
-		Player p = Spawn(name, new Vector3(0, 2, 0));
-		System.Console.WriteLine(name + " spawned " + p.transform.position + " cam " + p.cam);
-		for (int i = 0; i < 60; i++) { Engine.Frame(); if (i % 10 == 0) System.Console.WriteLine(" f" + i + " " + p.transform.position + " onG " + p.onGround + " v " + p.rig.velocity); }
-		Input.SetAxis("Horizontal", 1f);
-		Frames(60);
-		System.Console.WriteLine(" after H " + p.transform.position + " v " + p.rig.velocity + " onG " + p.onGround + " bodyScale " + p.body.localScale + " rot " + p.transform.eulerAngles + " cam " + p.cam.transform.position);
-		Input.SetAxis("Horizontal", 0f);
-		Input.SetAxis("Vertical", 1f);
-		Frames(60);
-		System.Console.WriteLine(" after V " + p.transform.position + " v " + p.rig.velocity + " onG " + p.onGround + " cam " + p.cam.transform.position);
-		Input.SetAxis("Vertical", 0f);
-		Frames(60);
-		System.Console.WriteLine(" after stop " + p.transform.position + " v " + p.rig.velocity);
-		Transform sh = p.transform.Find("Shadow");
-		if (sh != null) System.Console.WriteLine(" shadow " + sh.position);
+		Input.SetButton(button, true);
+		Frames(1);
+		Input.SetButton(button, false);
+		Frames(1);
 	}
 
-	static void Press(string button) { Input.SetButton(button, true); Frames(1); Input.SetButton(button, false); Frames(1); }
-
+	/// <summary>A pickup whose reach trigger the player stands in.</summary>
 	static Pickup Item(Vector3 at)
 	{
 		Pickup pu = Make<Pickup>(at, "Item");
@@ -59,106 +50,257 @@ public class CharacterTests : GameTest
 		return pu;
 	}
 
-	[Fact]
-	public void ExploreKid()
+	[Theory]
+	[InlineData("KidPrefab")]
+	[InlineData("DuckPrefab")]
+	[InlineData("OldFellaPrefab")]
+	[InlineData("LanternaPrefab")]
+	public void DroppedCharacterLandsWalksFacesAndIsFollowed(string prefab)
 	{
-		Kid kid = (Kid)Spawn("KidPrefab", Vector3.zero);
-		Pickup pu = Item(new Vector3(1, 0.5f, 0));
-		Frames(10);
-		Press("Special");
+		Player p = Spawn<Player>(prefab, new Vector3(0, 2, 0));
+		Transform shadow = p.transform.Find("Shadow");
+		Frames(1);
+		Assert.Equal(0.02f, shadow.position.y, 3);
+		Assert.False(p.onGround);
+		Frames(90);
+		Assert.True(p.onGround);
+
+		p.cam.minimumY = 1;
+		Input.SetAxis("Horizontal", 1);
+		Frames(60);
+		Vector3 v = p.rig.velocity;
+		Assert.True(p.transform.position.x > 1.5f && v.x > 2.5f, prefab + " at " + p.transform.position);
+		Assert.Equal(0f, p.transform.position.z, 3);
+		Assert.True(p.body.TransformVector(Vector3.right).x < 0, prefab + " faces " + p.body.TransformVector(Vector3.right));
+		Assert.InRange(p.cam.transform.position.x, p.transform.position.x - 0.5f, p.transform.position.x);
+		Assert.Equal(1f + 4f, p.cam.transform.position.y, 2);
+		Assert.Equal(new Vector3(p.transform.position.x, 0.02f, 0), shadow.position);
+
+		Input.SetAxis("Horizontal", 0);
+		Frames(30);
+		Assert.True(p.rig.velocity.x < v.x * 0.5f);
+	}
+
+	[Fact]
+	public void RollieTurnsOnHorizontalAndDrivesOnVertical()
+	{
+		Rollie r = Spawn<Rollie>("SpheroidPrefab", Vector3.zero);
+		Frames(5);
+		Input.SetAxis("Horizontal", 1);
+		Frames(30);
+		Assert.Equal(90f, r.transform.eulerAngles.y, 0);
+		Assert.True(r.rig.velocity.magnitude < 0.01f);
+		Input.SetAxis("Horizontal", 0);
+		Input.SetAxis("Vertical", 1);
+		Frames(60);
+		Assert.True(r.transform.position.x > 1.5f && Mathf.Abs(r.transform.position.z) < 0.01f, "at " + r.transform.position);
+		Assert.True(r.onGround);
+	}
+
+	[Fact]
+	public void KidPicksUpWithTheEyeShownDropsOnTheNextPressThenWavesAndGlitches()
+	{
+		Kid kid = Spawn<Kid>("KidPrefab", Vector3.zero);
+		Pickup item = Item(new Vector3(1, 0.5f, 0));
 		Transform eye = kid.transform.Find("Eye/EyeSprite");
-		Frames(30);
-		System.Console.WriteLine("held " + kid.GetHeldObject() + " us " + kid.usingSpecial + " eye " + eye.localScale + " pu " + pu.transform.position);
+		Frames(5);
 		Press("Special");
 		Frames(30);
-		System.Console.WriteLine("held " + kid.GetHeldObject() + " us " + kid.usingSpecial + " eye " + eye.localScale + " pu " + pu.transform.position + " parent " + pu.transform.parent);
-		for (int i = 0; i < 12; i++) { Frames(60); System.Console.WriteLine(" t " + Time.time + " anim " + kid.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Wave") + "/" + kid.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Glitch") + " waving " + kid.GetComponentInChildren<Animator>().GetBool("Waving") + " wave " + kid.waveAudio.isPlaying + " vol " + kid.waveAudio.volume); }
+		Assert.Same(item, kid.GetHeldObject());
+		Assert.True(kid.usingSpecial);
+		Assert.True(eye.localScale.x > 0.5f);
+		Assert.Equal(kid.transform.Find("HoldTransform").position, item.transform.position);
+
+		Press("Special");
+		Frames(30);
+		Assert.Null(kid.GetHeldObject());
+		Assert.False(kid.usingSpecial);
+		Assert.NotSame(kid.transform.Find("HoldTransform"), item.transform.parent);
+		Assert.Equal(0f, eye.localScale.x, 3);
+
+		Animator anim = kid.GetComponentInChildren<Animator>();
+		Frames(60 * 10);
+		Assert.True(anim.GetBool("Waving"));
+		Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsName("Glitch"));
+		Assert.Equal(0f, kid.waveAudio.volume);
 	}
 
 	[Fact]
-	public void ExploreDuck()
+	public void DuckSlidesWithoutDragAndJumpsWithAQuackOnRelease()
 	{
-		Duck duck = (Duck)Spawn("DuckPrefab", Vector3.zero);
-		Frames(60);
+		Duck duck = Spawn<Duck>("DuckPrefab", Vector3.zero);
+		Frames(5);
 		Input.SetAxis("Horizontal", 1);
 		Frames(30);
+		Input.SetAxis("Horizontal", 0);
 		Input.SetButton("Special", true);
-		Frames(1);
-		System.Console.WriteLine("drag " + duck.rig.drag + " us " + duck.usingSpecial + " slip " + duck.slipSusceptible + " v " + duck.rig.velocity + " onG " + duck.onGround);
+		Frames(2);
+		float speed = duck.rig.velocity.x;
+		Assert.Equal(0f, duck.rig.drag);
+		Assert.Equal(duck.specialSusceptible, duck.slipSusceptible);
 		Frames(60);
-		System.Console.WriteLine("drag " + duck.rig.drag + " v " + duck.rig.velocity + " onG " + duck.onGround);
+		Assert.Equal(speed, duck.rig.velocity.x, 3);
+
 		Input.SetButton("Special", false);
-		Frames(1);
-		System.Console.WriteLine("rel drag " + duck.rig.drag + " v " + duck.rig.velocity + " onG " + duck.onGround + " y " + duck.transform.position.y + " quack " + duck.quackAudio.audioSrc.isPlaying + " body " + duck.body.localScale);
-		Frames(10);
-		System.Console.WriteLine("y " + duck.transform.position.y + " body " + duck.body.localScale);
-		Frames(60);
-		System.Console.WriteLine("y " + duck.transform.position.y + " onG " + duck.onGround + " sc " + duck.transform.localScale);
+		Frames(4);
+		Assert.False(duck.onGround);
+		Assert.True(duck.transform.position.y > 0.3f);
+		Assert.True(duck.body.localScale.y > 1.2f);
+		Assert.True(duck.quackAudio.audioSrc.isPlaying);
+		Assert.Equal(2f, duck.rig.drag);
+		for (int i = 0; i < 120 && !duck.onGround; i++) Frames(1);
+		Frames(4);
+		Assert.True(duck.onGround);
+		Assert.True(duck.transform.localScale.y < 0.9f && duck.transform.localScale.x > 1.1f, "squash " + duck.transform.localScale);
 	}
 
 	[Fact]
-	public void ExploreOld()
+	public void OldFellaPicksUpPutsDownBobsAsHeWalksAndOnlyFailsOnSelect()
 	{
-		OldFella old = (OldFella)Spawn("OldFellaPrefab", Vector3.zero);
-		Pickup pu = Item(new Vector3(1, 0.5f, 0));
-		Frames(10);
+		OldFella old = Spawn<OldFella>("OldFellaPrefab", Vector3.zero);
+		Pickup item = Item(new Vector3(1, 0.5f, 0));
+		Animator anim = old.GetComponentInChildren<Animator>();
+		Frames(5);
 		Press("Special");
-		Frames(30);
-		System.Console.WriteLine("held " + old.GetHeldObject() + " us " + old.usingSpecial + " holding " + old.GetComponentInChildren<Animator>().GetBool("holdingSomething") + " pickup " + old.pickupAudio.audioSrc.isPlaying);
+		Assert.Same(item, old.GetHeldObject());
+		Assert.True(old.usingSpecial && anim.GetBool("holdingSomething"));
 		Press("Special");
-		System.Console.WriteLine("held " + old.GetHeldObject() + " us " + old.usingSpecial + " putdown " + old.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).IsName("PutDown"));
+		Assert.Null(old.GetHeldObject());
+		Assert.False(old.usingSpecial || anim.GetBool("holdingSomething"));
+		Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsName("PutDown"));
+
 		Input.SetAxis("Horizontal", 1);
-		for (int i = 0; i < 6; i++) { Frames(5); System.Console.WriteLine(" head " + old.transform.Find("LeftFoot/RightFoot/Body/Head").localPosition + " lf " + old.transform.Find("LeftFoot").localEulerAngles + " step " + old.footstepAudio.audioSrc.isPlaying); }
+		Frames(30);
+		Assert.True(old.transform.Find("LeftFoot/RightFoot/Body/Head").localPosition.y < 0.55f);
+		Assert.True(old.transform.Find("LeftFoot").localEulerAngles.z > 5f);
+
 		Input.SetAxis("SelectCharacter", 1);
 		Press("SelectCharacter");
-		System.Console.WriteLine("fail " + old.failAudio.isPlaying + " sel " + CharacterSelect.isShowing);
+		Assert.True(old.failAudio.isPlaying);
+		Assert.False(CharacterSelect.isShowing);
 	}
 
 	[Fact]
-	public void ExploreRollie()
+	public void RollieHoversDroppingRingsThenLowersWithGravity()
 	{
-		Rollie r = (Rollie)Spawn("SpheroidPrefab", Vector3.zero);
-		Frames(30);
+		Rollie r = Spawn<Rollie>("SpheroidPrefab", Vector3.zero);
+		Frames(5);
 		Input.SetButton("Special", true);
-		for (int i = 0; i < 8; i++) { Frames(10); System.Console.WriteLine(" y " + r.transform.position.y + " grav " + r.rig.useGravity + " onG " + r.onGround + " rings " + System.Linq.Enumerable.Count(Object.FindObjectsOfType<HoverRing>(), h => h.GetComponent<SpriteRenderer>().enabled)); }
+		Frames(30);
+		Assert.Equal(1f, r.transform.position.y, 3);
+		Assert.False(r.rig.useGravity);
+		Assert.True(r.usingSpecial);
+		Assert.Contains(Object.FindObjectsOfType<HoverRing>(), h => h.GetComponent<SpriteRenderer>().enabled);
+
 		Input.SetButton("Special", false);
-		for (int i = 0; i < 8; i++) { Frames(10); System.Console.WriteLine(" y " + r.transform.position.y + " grav " + r.rig.useGravity + " onG " + r.onGround + " piv " + r.transform.Find("Body/BodyPivot").localPosition); }
+		Frames(60);
+		Assert.True(r.rig.useGravity);
+		Assert.Equal(0f, r.transform.position.y, 3);
+		Assert.Equal(0f, r.transform.Find("Body/BodyPivot").localPosition.y, 3);
+		Frames(30);
+		Assert.DoesNotContain(Object.FindObjectsOfType<HoverRing>(), h => h.GetComponent<SpriteRenderer>().enabled);
 	}
 
 	[Fact]
-	public void ExploreLanterna()
+	public void LanternaStartsLitAndTogglesItsLantern()
 	{
-		Lanterna l = (Lanterna)Spawn("LanternaPrefab", Vector3.zero);
+		Lanterna l = Spawn<Lanterna>("LanternaPrefab", Vector3.zero);
 		Transform rep = l.transform.Find("Body/BodyRoot/LanternBody/LanternGlass/RepelTransform/Repellant");
+		Behaviour[] parts = { rep.GetComponent<Light>(), (Behaviour)rep.GetComponent("Halo"), rep.GetComponent<Repellant>() };
+		Renderer[] renders = { rep.GetComponentInChildren<MeshRenderer>(), l.transform.Find("Body/BodyRoot/LanternBody/LanternGlass/Flame").GetComponent<MeshRenderer>() };
 		Frames(30);
-		System.Console.WriteLine("us " + l.usingSpecial + " light " + rep.GetComponent<Light>().enabled + " rep " + rep.GetComponent<Repellant>().enabled + " scale " + rep.parent.localScale);
+		Assert.True(l.usingSpecial);
+		Assert.True(rep.parent.localScale == Vector3.one);
+
 		Press("Special");
-		System.Console.WriteLine("us " + l.usingSpecial + " light " + rep.GetComponent<Light>().enabled + " scale " + rep.parent.localScale);
+		Assert.False(l.usingSpecial);
+		Assert.All(parts, b => Assert.True(b.enabled));
 		Frames(30);
-		System.Console.WriteLine("us " + l.usingSpecial + " light " + rep.GetComponent<Light>().enabled + " halo " + ((Behaviour)rep.GetComponent("Halo")).enabled + " scale " + rep.parent.localScale);
+		Assert.All(parts, b => Assert.False(b.enabled));
+		Assert.All(renders, b => Assert.False(b.enabled));
+		Assert.True(rep.parent.localScale == Vector3.zero);
+
 		Press("Special");
-		Frames(30);
-		System.Console.WriteLine("us " + l.usingSpecial + " light " + rep.GetComponent<Light>().enabled + " scale " + rep.parent.localScale);
+		Frames(10);
+		Assert.All(parts, b => Assert.True(b.enabled));
+		Assert.All(renders, b => Assert.True(b.enabled));
+		Assert.True(rep.parent.localScale == Vector3.one);
 	}
 
 	[Fact]
-	public void ExploreHouse()
+	public void HouseOpensItsDoorAndDreamFadesToTheCabinReturnPoint()
 	{
-		SceneManager.Register("cabin", () => {
-			BoxCollider g = Make<BoxCollider>(new Vector3(0, -0.5f, 0), "Ground");
-			g.size = new Vector3(100, 1, 100);
-			g.gameObject.layer = LayerMask.NameToLayer("Surface");
+		SceneManager.Register("cabin", () =>
+		{
+			Surface(new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
 			Make<SceneInitializer>(Vector3.zero);
-			PlayerSpawner sp = Make<PlayerSpawner>(Vector3.up);
-			sp.cameraOffset = new Vector3(0, 4, -12);
+			Make<PlayerSpawner>(Vector3.up).cameraOffset = new Vector3(0, 4, -12);
 			Make<Door>(new Vector3(-4, 1.5f, 0), "ReturnPoint");
 		});
-		Cabin c = (Cabin)Spawn("HousePrefab", new Vector3(5, 0, 0));
-		Transform vortex = c.transform.Find("Body/Vortex");
+		Cabin house = Spawn<Cabin>("HousePrefab", new Vector3(5, 0, 0));
+		Transform door = house.transform.Find("Body/Door"), vortex = house.transform.Find("Body/Vortex");
+		Vector3 home = vortex.localPosition;
+		MeshRenderer swirl = vortex.GetComponentInChildren<MeshRenderer>();
+		Frames(5);
+		Assert.False(swirl.enabled);
+		Press("Special");
+		Frames(20);
+		Assert.Equal(135f, door.localEulerAngles.y, 1);
+		Assert.True(swirl.enabled);
+		Assert.True(vortex.position.z < 0f && !house.inTransition);
+
+		Press("Special");
 		Frames(30);
+		Assert.True(vortex.localPosition == home);
+		Assert.False(swirl.enabled);
+		Assert.Equal(0f, door.localEulerAngles.y, 1);
+
 		Press("Special");
-		for (int i = 0; i < 60; i++) { Frames(5); System.Console.WriteLine(" t " + Time.time + " scene " + SceneManager.GetActiveScene().name + " pos " + c.transform.position + " vortex " + vortex.position + " cam " + c.cam.transform.position + " tr " + c.inTransition + " us " + c.usingSpecial + " door " + c.transform.Find("Body/Door").localEulerAngles); }
-		Press("Special");
-		for (int i = 0; i < 10; i++) { Frames(5); System.Console.WriteLine(" t " + Time.time + " scene " + SceneManager.GetActiveScene().name + " pos " + c.transform.position + " vortex " + vortex.localPosition + " rend " + vortex.GetComponentInChildren<MeshRenderer>().enabled + " tr " + c.inTransition + " us " + c.usingSpecial + " door " + c.transform.Find("Body/Door").localEulerAngles); }
+		Frames(60);
+		Assert.Equal("cabin", SceneManager.GetActiveScene().name);
+		Assert.Same(house, Player.GetPlayer());
+		Assert.Equal(-4f, house.transform.position.x, 3);
+	}
+
+	[Fact]
+	public void ASurfaceJustAheadCutsThePushTowardItOnly()
+	{
+		Kid kid = Spawn<Kid>("KidPrefab", Vector3.zero);
+		Surface(new Vector3(0.95f, 1, 0), new Vector3(1, 2, 10));
+		Frames(5);
+		Input.SetAxis("Horizontal", 1);
+		Input.SetAxis("Vertical", 1);
+		Frames(1);
+		Assert.InRange(kid.rig.velocity.x, 0.005f, 0.02f);
+		Assert.InRange(kid.rig.velocity.z, 0.15f, 0.17f);
+	}
+
+	[Fact]
+	public void ATilesSlipFactorSlidesTheBodyTowardLowerGround()
+	{
+		ground.transform.position = new Vector3(-50, -0.5f, 0);
+		BoxCollider low = Surface(new Vector3(50, -0.8f, 0), new Vector3(100, 1, 100));
+		Kid kid = Spawn<Kid>("KidPrefab", Vector3.zero);
+		Frames(30);
+		Assert.Equal(0f, kid.transform.position.x, 3);
+
+		ground.gameObject.AddComponent<Tile>().slipFactor = 100;
+		low.gameObject.AddComponent<Tile>().slipFactor = 100;
+		Frames(30);
+		Assert.True(kid.transform.position.x > 0.2f, "at " + kid.transform.position);
+		Assert.Equal(0f, kid.transform.position.z, 3);
+	}
+
+	[Fact]
+	public void TouchingAWallDoesNotLandOnlyGroundBelowDoes()
+	{
+		Kid kid = Spawn<Kid>("KidPrefab", new Vector3(0, 3, 0));
+		Surface(new Vector3(0.85f, 5, 0), new Vector3(1, 10, 10));
+		Frames(20);
+		Assert.Equal(0.4f, kid.transform.position.x + 0.4f - 0.35f + 0.35f, 3);
+		Assert.True(kid.transform.position.y > 1f);
+		Assert.False(kid.onGround);
+		Frames(90);
+		Assert.True(kid.onGround);
 	}
 }

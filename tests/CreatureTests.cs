@@ -11,7 +11,6 @@ public abstract class LevelTest : GameTest, IDisposable
 
 	protected LevelTest()
 	{
-		EffectManager.defaultBools = new AddDefaults();
 		Debug.logged += Logged;
 	}
 
@@ -21,7 +20,6 @@ public abstract class LevelTest : GameTest, IDisposable
 	public void Dispose()
 	{
 		Debug.logged -= Logged;
-		EffectManager.defaultBools = new AddDefaults();
 		Assert.Empty(errors);
 	}
 
@@ -329,26 +327,27 @@ public class CreatureTests : LevelTest
 	}
 
 	[Fact]
-	public void FloralBeastOpensJittersAndDevoursABodyThatNotifiersThenForget()
+	public void FloralBeastOpensJittersAndDevoursADroppedBodyAloneThatNotifiersThenForget()
 	{
-		SpawnKid(Vector3.left * 20);
+		Kid kid = SpawnKid(Vector3.left * 20);
 		FloralBeast beast = Beast();
 		Transform fang = beast.transform.Find("Fangs/Fang");
-		GameObject crate = Build("Crate", Vector3.right * 4, typeof(Rigidbody), typeof(BoxCollider));
-		crate.GetComponent<Rigidbody>().isKinematic = true;
+		Denizen meal = Creature<Denizen>(new Vector3(4, 0.5f, 0)), spare = Creature<Denizen>(new Vector3(-10, 0.5f, 0));
+		foreach (Denizen d in new[] { meal, spare }) { kid.PickupObject(d); kid.PutDownPickUp(d, false); }
 		Frames(30);
 		Assert.Equal(BeastState.sucking, beast.state);
 		Assert.Equal(Vector3.right * 5, beast.transform.Find("Iris").GetComponent<Wobble>().magnitude);
 		Assert.Equal(1f, fang.localPosition.y, 3);
 		Assert.NotEqual(0f, fang.localPosition.z);
-		crate.transform.position = Vector3.zero;
+		meal.transform.position = Vector3.up * 0.5f;
 		Frames(2);
 		Assert.Equal(BeastState.eating, beast.state);
 		Frames(32);
-		Assert.True(crate.transform.localScale.x < 0.7f);
-		Assert.InRange(Until(() => !crate, 60), 10, 59);
+		Assert.True(meal.transform.localScale.x < 0.7f);
+		Assert.InRange(Until(() => !meal, 60), 10, 59);
 		Frames(1);
 		Assert.Equal(BeastState.idle, beast.state);
+		Assert.True(spare && spare.transform.localScale == Vector3.one);
 	}
 
 	[Fact]

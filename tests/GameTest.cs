@@ -18,6 +18,7 @@ public abstract class GameTest
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
 		SaveLoad.saveSlots.Clear();
 		Slot.current = new Slot();
+		EffectManager.defaultBools = new AddDefaults();
 	}
 
 	protected static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(); }

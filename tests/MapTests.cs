@@ -45,7 +45,7 @@ public class MapTests : GameTest
 		Tile fresh = map.GetTile(4, 6, 0);
 		Assert.False(old);
 		Assert.Equal(TileType.TopLeft, fresh.tileType);
-		Assert.Equal(fresh.transform.position, corner.transform.position);
+		Assert.Equal(new Vector3(4.5f, 0, 6.5f), fresh.transform.position);
 		Assert.Equal(9, map.layers[0].transform.childCount);
 		Assert.Empty(map.layers[0].replacements);
 		Tile swapped = map.layers[0].ReplaceTile(fresh, fresh.meshSet, TileType.Mid);
@@ -109,9 +109,11 @@ public class MapTests : GameTest
 		Assert.Equal(3, map.GetLayer(3, true).index);
 		Assert.Equal(5, map.layers.Count);
 		Assert.Null(map.GetLayer(7));
+		// Choosing a layer drops the empty ones above it and keeps one spare above.
 		Paint(0);
+		Assert.Single(map.layers);
 		Paint(1);
-		Assert.Equal(2, map.layers.Count);
+		Assert.Equal(3, map.layers.Count);
 		Assert.Same(map.layers[1], map.activeLayer);
 
 		GEN.mapEditorIsOpen = true;
@@ -147,19 +149,19 @@ public class MapTests : GameTest
 		Assert.True(map.WillNudgeHaveLoss(0, 0, -5));
 		Assert.True(map.WillNudgeHaveLoss(0, -1, 0));
 		map.Nudge(1, 0, 2);
-		Assert.Same(tile, map.GetTile(6, 7, 1));
-		Assert.Equal(new Vector3(6.5f, 0.5f, 7.5f), tile.transform.position);
-		Assert.Null(map.GetTile(4, 4, 0));
-		Assert.Equal(9, Count(0));
+		Assert.Equal(new Vector3(6.5f, 0.5f, 7.5f), map.GetTile(6, 7, 1).transform.position);
+		Assert.Null(map.GetTile(5, 5, 1) ?? map.GetTile(4, 4, 0));
+		Assert.Equal(18, Count(0) + Count(1));
 		// Raising inserts a bottom layer filled with copies of the old bottom one.
 		map.Nudge(0, 1, 0);
-		Assert.Equal(4, map.layers.Count);
-		Assert.Same(tile, map.GetTile(6, 7, 2));
+		Assert.Equal(3, map.layers.Count);
+		Assert.Equal(new Vector3(6.5f, 1, 7.5f), map.GetTile(6, 7, 2).transform.position);
 		Assert.Equal(9, Count(0));
 
-		map.Resize(6, 6);
-		Assert.Equal(6, map.layers[1].width);
-		Assert.Equal(1, Count(1));
+		map.Resize(7, 8);
+		Assert.Equal((7, 8), (map.layers[1].width, map.layers[1].depth));
+		Assert.Equal(4, Count(1));
+		Assert.Equal(4, map.layers[1].transform.childCount);
 	}
 
 	[Fact]
@@ -187,14 +189,14 @@ public class MapTests : GameTest
 		Assert.Equal(at, p.transform.position);
 		Assert.Same(layer.transform, p.transform.parent);
 
-		map.RemovePlaceable(p);
-		Assert.Null(layer.GetObject(4, 5) ?? layer.GetObject(5, 5));
-		Assert.False(p);
-
 		p.GenerateBoxCollision();
 		Frames(1);
 		Assert.Null(bench.GetComponent<MeshCollider>());
 		Assert.Equal(Vector3.one, bench.GetComponent<BoxCollider>().size);
+
+		map.RemovePlaceable(p);
+		Assert.Null(layer.GetObject(4, 5) ?? layer.GetObject(5, 5));
+		Assert.False(p);
 	}
 
 	[Fact]

@@ -15,7 +15,7 @@ public class SleepTests : LevelTest
 		kid.inTransition = true;
 		kid.StartFeelingSleepy();
 		Until(() => eyes.isAsleep);
-		Assert.Equal(-75, eyes.lowerEyelid.anchoredPosition.y * -1);
+		Assert.Equal(-75, eyes.upperEyelid.anchoredPosition.y);
 		Frames(3);
 		Assert.True(fade.color.a > 0);
 		Until(() => SceneManager.GetActiveScene().name == "graveyard", 60);

@@ -36,7 +36,7 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		Material[] _shared = new Material[1];
+		[SerializeField] Material[] _shared = new Material[1];
 		bool ownCopy;
 		public bool enabled = true;
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
