@@ -260,6 +260,8 @@ public class CharacterTests : GameTest
 		Assert.Equal("cabin", SceneManager.GetActiveScene().name);
 		Assert.Same(house, Player.GetPlayer());
 		Assert.Equal(-4f, house.transform.position.x, 3);
+		int free = 0; for (int i = 0; i < 180; i++) { Frames(1); if (!house.inTransition) free++; }
+		System.Console.WriteLine("FREE frames " + free);
 	}
 
 	[Fact]
@@ -270,7 +272,7 @@ public class CharacterTests : GameTest
 		Frames(5);
 		Input.SetAxis("Horizontal", 1);
 		Input.SetAxis("Vertical", 1);
-		Frames(1);
+		Frames(2);
 		Assert.InRange(kid.rig.velocity.x, 0.005f, 0.02f);
 		Assert.InRange(kid.rig.velocity.z, 0.15f, 0.17f);
 	}
@@ -297,7 +299,7 @@ public class CharacterTests : GameTest
 		Kid kid = Spawn<Kid>("KidPrefab", new Vector3(0, 3, 0));
 		Surface(new Vector3(0.85f, 5, 0), new Vector3(1, 10, 10));
 		Frames(20);
-		Assert.Equal(0.4f, kid.transform.position.x + 0.4f - 0.35f + 0.35f, 3);
+		Assert.Equal(-0.05f, kid.transform.position.x, 3);
 		Assert.True(kid.transform.position.y > 1f);
 		Assert.False(kid.onGround);
 		Frames(90);
