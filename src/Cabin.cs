@@ -110,6 +110,7 @@ public class Cabin : Player {
             vortex.transform.position = Vector3.MoveTowards(vortex.transform.position, cam.transform.position + cam.transform.forward * 0.2f, Time.deltaTime * (120 / dist));
             if (vortex.transform.position == target) {
                 DreamFadeIn(true, "cabin", "ReturnPoint", true);
+                EndSpecial();
             }
         }
         else if (returning) {

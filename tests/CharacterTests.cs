@@ -228,7 +228,7 @@ public class CharacterTests : GameTest
 	}
 
 	[Fact]
-	public void HouseOpensItsDoorAndDreamFadesToTheCabinReturnPoint()
+	public void HouseOpensItsDoorAndDreamFadesToTheCabinReturnPointThenComesBack()
 	{
 		SceneManager.Register("cabin", () =>
 		{
@@ -260,8 +260,9 @@ public class CharacterTests : GameTest
 		Assert.Equal("cabin", SceneManager.GetActiveScene().name);
 		Assert.Same(house, Player.GetPlayer());
 		Assert.Equal(-4f, house.transform.position.x, 3);
-		int free = 0; for (int i = 0; i < 180; i++) { Frames(1); if (!house.inTransition) free++; }
-		System.Console.WriteLine("FREE frames " + free);
+		Assert.False(house.inTransition || house.usingSpecial);
+		Assert.True(vortex.localPosition == home);
+		Assert.False(swirl.enabled);
 	}
 
 	[Fact]
