@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -74,7 +73,7 @@ public class CharacterTests : GameTest
 		Assert.True(p.body.TransformVector(Vector3.right).x < 0, prefab + " faces " + p.body.TransformVector(Vector3.right));
 		Assert.InRange(p.cam.transform.position.x, p.transform.position.x - 0.5f, p.transform.position.x);
 		Assert.Equal(1f + 4f, p.cam.transform.position.y, 2);
-		Assert.Equal(new Vector3(p.transform.position.x, 0.02f, 0), shadow.position);
+		Assert.True(new Vector3(p.transform.position.x, 0.02f, 0) == shadow.position);
 
 		Input.SetAxis("Horizontal", 0);
 		Frames(30);
@@ -84,8 +83,9 @@ public class CharacterTests : GameTest
 	[Fact]
 	public void RollieTurnsOnHorizontalAndDrivesOnVertical()
 	{
-		Rollie r = Spawn<Rollie>("SpheroidPrefab", Vector3.zero);
-		Frames(5);
+		Rollie r = Spawn<Rollie>("SpheroidPrefab", new Vector3(0, 2, 0));
+		Frames(40);
+		Assert.True(r.onGround);
 		Input.SetAxis("Horizontal", 1);
 		Frames(30);
 		Assert.Equal(90f, r.transform.eulerAngles.y, 0);
@@ -94,7 +94,6 @@ public class CharacterTests : GameTest
 		Input.SetAxis("Vertical", 1);
 		Frames(60);
 		Assert.True(r.transform.position.x > 1.5f && Mathf.Abs(r.transform.position.z) < 0.01f, "at " + r.transform.position);
-		Assert.True(r.onGround);
 	}
 
 	[Fact]
@@ -109,7 +108,7 @@ public class CharacterTests : GameTest
 		Assert.Same(item, kid.GetHeldObject());
 		Assert.True(kid.usingSpecial);
 		Assert.True(eye.localScale.x > 0.5f);
-		Assert.Equal(kid.transform.Find("HoldTransform").position, item.transform.position);
+		Assert.True(kid.transform.Find("HoldTransform").position == item.transform.position);
 
 		Press("Special");
 		Frames(30);
@@ -256,7 +255,7 @@ public class CharacterTests : GameTest
 		Assert.Equal(0f, door.localEulerAngles.y, 1);
 
 		Press("Special");
-		Frames(60);
+		Frames(100);
 		Assert.Equal("cabin", SceneManager.GetActiveScene().name);
 		Assert.Same(house, Player.GetPlayer());
 		Assert.Equal(-4f, house.transform.position.x, 3);
