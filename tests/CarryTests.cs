@@ -1,24 +1,13 @@
 using UnityEngine;
 using Xunit;
 
-public class CarryTests : GameTest, System.IDisposable
+public class CarryTests : GameTest
 {
 	const float Gravity = 9.81f / 60;
 
 	public CarryTests()
 	{
-		Tidy();
 		Ground();
-	}
-
-	public void Dispose() { Tidy(); }
-
-	/// <summary>The ring and the effect defaults are static, and the eye, log and spheres change the defaults.</summary>
-	internal static void Tidy()
-	{
-		CharacterSelect.isChoosing = false;
-		CharacterSelect.canSelect = true;
-		EffectManager.defaultBools = new AddDefaults();
 	}
 
 	internal static void Ground()

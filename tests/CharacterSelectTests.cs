@@ -1,15 +1,12 @@
 using UnityEngine;
 using Xunit;
 
-public class CharacterSelectTests : GameTest, System.IDisposable
+public class CharacterSelectTests : GameTest
 {
 	public CharacterSelectTests()
 	{
-		CarryTests.Tidy();
 		CarryTests.Ground();
 	}
-
-	public void Dispose() { CarryTests.Tidy(); }
 
 	static Player Open(Unlocks unlocks)
 	{

@@ -8,7 +8,6 @@ public class CharacterTests : GameTest
 
 	public CharacterTests()
 	{
-		CharacterSelect.isChoosing = false;
 		ground = Surface(new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
 	}
 

@@ -19,6 +19,9 @@ public abstract class GameTest
 		SaveLoad.saveSlots.Clear();
 		Slot.current = new Slot();
 		EffectManager.defaultBools = new AddDefaults();
+		CharacterSelect.isChoosing = false;
+		CharacterSelect.canSelect = true;
+		CharacterSelect.unlocked = Unlocks.kid | Unlocks.house;
 	}
 
 	protected static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(); }
