@@ -21,9 +21,6 @@ namespace UnityEngine
 				Lifecycle.Send(copy, "OnEnable");
 				return copy;
 			}
-			if (original is Material mat) return new Material(mat) { name = mat.name + "(Clone)" };
-			if (original is Mesh mesh)
-				return new Mesh { name = mesh.name + "(Clone)", vertices = (Vector3[])mesh.vertices.Clone(), normals = (Vector3[])mesh.normals.Clone(), uv = (Vector2[])mesh.uv.Clone(), triangles = (int[])mesh.triangles.Clone(), bounds = mesh.bounds };
 			GameObject source = original is GameObject g ? g : ((Component)original).gameObject;
 
 			bool was = Engine.buildingAsset;

@@ -23,7 +23,6 @@ namespace UnityEngine
 
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { pendingVelocity += Change(force, mode); }
 		public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
-		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
 		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { pendingAngular += Change(torque, mode); }
 		public void AddForceAtPosition(Vector3 force, Vector3 pos, ForceMode mode = ForceMode.Force)
 		{
@@ -66,7 +65,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled = true, isTrigger;
-		public PhysicMaterial material, sharedMaterial;
 		public Rigidbody attachedRigidbody { get { return gameObject.GetComponentInParent<Rigidbody>(); } }
 		/// <summary>The world box that encloses the local box under the transform.</summary>
 		public virtual Bounds bounds { get { return WorldBox(Vector3.zero, Vector3.one); } }
@@ -78,8 +76,6 @@ namespace UnityEngine
 			return b;
 		}
 		internal bool Live { get { return enabled && !destroyed && gameObject.activeInHierarchy && !gameObject.isAsset; } }
-		public Vector3 ClosestPoint(Vector3 p) { Bounds b = bounds; return Vector3.Max(b.min, Vector3.Min(b.max, p)); }
-		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { return Physics.Cast(this, ray, maxDistance, out hit); }
 	}
 	public class BoxCollider : Collider
 	{
@@ -92,16 +88,9 @@ namespace UnityEngine
 		public float radius = 0.5f;
 		public override Bounds bounds { get { return WorldBox(center, Vector3.one * radius * 2); } }
 	}
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f, height = 2;
-		public override Bounds bounds { get { return WorldBox(center, new Vector3(radius * 2, height, radius * 2)); } }
-	}
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
-		public bool convex;
 		public override Bounds bounds
 		{
 			get
@@ -111,7 +100,6 @@ namespace UnityEngine
 			}
 		}
 	}
-	public class PhysicMaterial : Object { public float bounciness, dynamicFriction, staticFriction; }
 
 	public struct RaycastHit
 	{

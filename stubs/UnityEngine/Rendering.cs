@@ -5,29 +5,21 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public class Shader : Object { public static Shader Find(string name) { return new Shader { name = name }; } }
-
-	public class Texture : Object { }
-
 	public class Material : Object
 	{
 		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 		public int renderQueue = 2000;
-		public Shader shader;
-		public Texture mainTexture;
 		public Material() { }
 		public Material(Material source)
 		{
-			name = source.name; renderQueue = source.renderQueue; shader = source.shader; mainTexture = source.mainTexture;
+			name = source.name; renderQueue = source.renderQueue;
 			foreach (var kv in source.colors) colors[kv.Key] = kv.Value;
 			foreach (var kv in source.floats) floats[kv.Key] = kv.Value;
 		}
-		public Material(Shader shader) { this.shader = shader; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public void SetColor(string n, Color c) { colors[n] = c; }
 		public Color GetColor(string n) { return colors.TryGetValue(n, out Color c) ? c : Color.white; }
-		public bool HasProperty(string n) { return colors.ContainsKey(n) || floats.ContainsKey(n); }
 		public void SetFloat(string n, float v) { floats[n] = v; }
 		public float GetFloat(string n) { return floats.TryGetValue(n, out float v) ? v : 0; }
 		public void SetInt(string n, int v) { floats[n] = v; }
@@ -41,7 +33,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 		public Material sharedMaterial { get { return _shared.Length > 0 ? _shared[0] : null; } set { _shared = new[] { value }; ownCopy = false; } }
-		public Material[] sharedMaterials { get { return _shared; } set { _shared = value; ownCopy = false; } }
 		/// <summary>The first read makes this renderer's own copy, as in the engine.</summary>
 		public Material material
 		{
@@ -61,7 +52,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 	}
 	public class Sprite : Object { }
 
@@ -69,11 +59,10 @@ namespace UnityEngine
 	{
 		public Vector3[] vertices = new Vector3[0];
 		public Vector3[] normals = new Vector3[0];
-		public Vector2[] uv = new Vector2[0];
 		public int[] triangles = new int[0];
 		public Bounds bounds;
 		public int vertexCount { get { return vertices.Length; } }
-		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; bounds = new Bounds(); }
+		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; triangles = new int[0]; bounds = new Bounds(); }
 		public void RecalculateBounds()
 		{
 			if (vertices.Length == 0) { bounds = new Bounds(); return; }
@@ -118,12 +107,10 @@ namespace UnityEngine
 		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
 	}
 
-	public enum LightType { Spot, Directional, Point }
 	public class Light : Behaviour
 	{
 		public float intensity = 1, range = 10;
 		public Color color = Color.white;
-		public LightType type = LightType.Point;
 	}
 	public class Halo : Behaviour { }
 
@@ -132,7 +119,6 @@ namespace UnityEngine
 		public Color backgroundColor = Color.black;
 		public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
-		public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")); } }
 	}
 
 	public class RuntimeAnimatorController : Object { }
@@ -170,8 +156,8 @@ namespace UnityEngine
 		float startedAt, pausedFor;
 		bool playing, paused;
 		public AudioClip clip;
-		public float volume = 1, pitch = 1, spatialBlend;
-		public bool loop, playOnAwake = true, mute;
+		public float volume = 1, pitch = 1;
+		public bool loop, playOnAwake = true;
 		public float time { get { return playing ? Time.time - startedAt : 0; } }
 		public bool isPlaying
 		{
@@ -186,8 +172,6 @@ namespace UnityEngine
 		public void Play() { Play(0); }
 		public void Play(ulong delay) { Play((float)delay / 44100f); }
 		public void Play(float delay) { playing = true; paused = false; startedAt = Time.time + delay; }
-		public void PlayDelayed(float delay) { Play(delay); }
-		public void PlayOneShot(AudioClip c, float volumeScale = 1) { }
 		public void Stop() { playing = false; paused = false; }
 		public void Pause() { if (playing && !paused) { paused = true; pausedFor = Time.time; } }
 		public void UnPause() { if (paused) { paused = false; startedAt += Time.time - pausedFor; } }

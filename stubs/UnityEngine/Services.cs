@@ -13,7 +13,6 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; } = 1f / 60f;
 		public static float fixedDeltaTime { get; set; } = 1f / 60f;
 		public static int frameCount { get; internal set; }
-		public static float timeScale = 1;
 	}
 
 	public static class Random
@@ -25,25 +24,13 @@ namespace UnityEngine
 		public static float Range(float min, float max) { return min + (max - min) * (float)(rng.Next(0, (1 << 24) + 1) / (double)(1 << 24)); }
 		/// <summary>The upper end never comes out.</summary>
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				Vector3 v;
-				do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1);
-				return v;
-			}
-		}
 	}
 
 	public static class Debug
 	{
 		public static event Action<string> logged;
 		public static void Log(object message) { Console.WriteLine(message); logged?.Invoke(message?.ToString()); }
-		public static void LogWarning(object message) { Console.WriteLine(message); logged?.Invoke(message?.ToString()); }
 		public static void LogError(object message) { Console.Error.WriteLine(message); logged?.Invoke(message?.ToString()); }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-		public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
 	}
 
 	public enum KeyCode { None, Escape, Space, Return, LeftControl, RightControl, LeftShift, G, A, D, S, W, Mouse0, Mouse1 }
@@ -64,19 +51,12 @@ namespace UnityEngine
 		internal static void Reset() { held.Clear(); wasHeld.Clear(); axes.Clear(); }
 
 		public static float GetAxis(string name) { return axes.TryGetValue(name, out float v) ? v : 0; }
-		public static float GetAxisRaw(string name) { return Math.Sign(GetAxis(name)); }
-		public static bool GetButton(string name) { return held.Contains(name); }
 		public static bool GetButtonDown(string name) { return held.Contains(name) && !wasHeld.Contains(name); }
 		public static bool GetButtonUp(string name) { return !held.Contains(name) && wasHeld.Contains(name); }
-		public static bool GetKey(KeyCode key) { return GetButton("key:" + key); }
+		public static bool GetKey(KeyCode key) { return held.Contains("key:" + key); }
 		public static bool GetKeyDown(KeyCode key) { return GetButtonDown("key:" + key); }
-		public static bool GetKeyUp(KeyCode key) { return GetButtonUp("key:" + key); }
-		public static bool GetMouseButton(int b) { return GetButton("mouse" + b); }
 		public static bool GetMouseButtonDown(int b) { return GetButtonDown("mouse" + b); }
-		public static bool GetMouseButtonUp(int b) { return GetButtonUp("mouse" + b); }
 	}
-
-	public enum RuntimePlatform { LinuxPlayer }
 
 	public static class Application
 	{
@@ -84,7 +64,6 @@ namespace UnityEngine
 		public static bool isPlaying { get; internal set; } = true;
 		public static bool isEditor { get { return false; } }
 		public static bool quitRequested { get; internal set; }
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static string dataPath { get { return Environment.GetEnvironmentVariable("GAME_DATA_PATH") ?? Directory.GetCurrentDirectory(); } }
 		public static void Quit() { quitRequested = true; }
 	}
@@ -109,10 +88,6 @@ namespace UnityEngine
 		internal static void Reset() { values = null; }
 		public static void SetString(string key, string value) { Values[key] = value; }
 		public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
-		public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
-		public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static void Save() { File.WriteAllText(FilePath, System.Text.Json.JsonSerializer.Serialize(Values)); }
 	}
 
@@ -126,7 +101,6 @@ namespace UnityEngine
 	public static class Cursor
 	{
 		public static CursorLockMode lockState = CursorLockMode.None;
-		public static bool visible = true;
 	}
 
 	public struct LayerMask
