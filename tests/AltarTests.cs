@@ -30,14 +30,6 @@ internal static class Level
 		return Obj(child, Vector3.zero, parent.transform).AddComponent<T>();
 	}
 
-	internal static BoxCollider Trigger(GameObject go, float size)
-	{
-		BoxCollider box = go.AddComponent<BoxCollider>();
-		box.isTrigger = true;
-		box.size = Vector3.one * size;
-		return box;
-	}
-
 	internal static AudioPlayer Sounds(GameObject go, params string[] clips)
 	{
 		go.AddComponent<AudioSource>();
@@ -48,11 +40,7 @@ internal static class Level
 
 	internal static Kid Kid(Vector3 at)
 	{
-		PlayerSpawner spawner = new GameObject("Spawner").AddComponent<PlayerSpawner>();
-		spawner.transform.position = at;
-		spawner.playerPrefab = Resources.Load<GameObject>("Players/KidPrefab").GetComponent<Player>();
-		spawner.cameraPrefab = Resources.Load<GameObject>("Players/CameraPrefab").GetComponent<PlayerCamera>();
-		spawner.Spawn();
+		GameTest.Spawner("KidPrefab", at).Spawn();
 		return (Kid)Player.GetPlayer();
 	}
 
@@ -60,7 +48,7 @@ internal static class Level
 	{
 		GameObject go = Obj(typeof(T).Name, at);
 		go.layer = LayerMask.NameToLayer("Follower");
-		Trigger(go, 1);
+		GameTest.Trigger(go, 1);
 		go.AddComponent<Rigidbody>().isKinematic = true;
 		SpriteEnabler eyes = Add<SpriteEnabler>(go, "Eyes");
 		eyes.sprites.Add(eyes.gameObject.AddComponent<SpriteRenderer>());
@@ -163,7 +151,7 @@ internal static class Level
 		// A skeleton's box is on itself, a torch's on a child.
 		(typeof(T) == typeof(Torch) ? Obj("Stick", Vector3.zero, go.transform) : go).AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
 		Add<SpriteRenderer>(go, "Sprite");
-		Trigger(Obj("Reach", Vector3.zero, go.transform), 2);
+		GameTest.Trigger(Obj("Reach", Vector3.zero, go.transform), 2);
 		T item = go.AddComponent<T>();
 		if (item is Skeleton skeleton) skeleton.isDuck = duck;
 		go.SetActive(true);

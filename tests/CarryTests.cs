@@ -7,23 +7,13 @@ public class CarryTests : GameTest
 
 	public CarryTests()
 	{
-		Ground();
-	}
-
-	internal static void Ground()
-	{
-		BoxCollider ground = Make<BoxCollider>(new Vector3(0, -0.5f, 0), "Ground");
-		ground.size = new Vector3(60, 1, 60);
-		ground.gameObject.layer = LayerMask.NameToLayer("Surface");
+		Surface(new Vector3(0, -0.5f, 0), new Vector3(60, 1, 60));
 	}
 
 	/// <summary>The camera and the player as a scene's PlayerSpawner makes them.</summary>
 	internal static Player Spawn(string prefab, Vector3 at)
 	{
-		PlayerSpawner spawner = Make<PlayerSpawner>(at);
-		spawner.playerPrefab = Resources.Load<GameObject>("Players/" + prefab).GetComponent<Player>();
-		spawner.cameraPrefab = Resources.Load<GameObject>("Players/CameraPrefab").GetComponent<PlayerCamera>();
-		spawner.Spawn();
+		Spawner(prefab, at).Spawn();
 		return Player.GetPlayer();
 	}
 
@@ -59,15 +49,6 @@ public class CarryTests : GameTest
 	static float Outline(Pickup pu)
 	{
 		return pu.transform.FindChild("Highlight").GetComponent<MeshRenderer>().material.GetColor("_OutlineColor").a;
-	}
-
-	internal static void Press(string button, float axis = 0)
-	{
-		Input.SetAxis(button, axis);
-		Input.SetButton(button, true);
-		Frames(1);
-		Input.SetButton(button, false);
-		Frames(1);
 	}
 
 	[Fact]

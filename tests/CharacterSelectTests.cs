@@ -5,7 +5,7 @@ public class CharacterSelectTests : GameTest
 {
 	public CharacterSelectTests()
 	{
-		CarryTests.Ground();
+		Surface(new Vector3(0, -0.5f, 0), new Vector3(60, 1, 60));
 	}
 
 	static Player Open(Unlocks unlocks)
@@ -14,7 +14,7 @@ public class CharacterSelectTests : GameTest
 		CharacterSelect.Load(true);
 		Player kid = CarryTests.Spawn("KidPrefab", Vector3.zero);
 		Frames(40);
-		CarryTests.Press("SelectCharacter", 1);
+		Press("SelectCharacter", 1);
 		return kid;
 	}
 
@@ -36,18 +36,18 @@ public class CharacterSelectTests : GameTest
 		ball.useGravity = false;
 		ball.velocity = Vector3.forward;
 		Frames(40);
-		CarryTests.Press("Special");
+		Press("Special");
 		Effect[] eyeEffects = kid.GetComponentsInChildren<Effect>();
 		Assert.NotEmpty(eyeEffects);
 
-		CarryTests.Press("SelectCharacter", 1);
+		Press("SelectCharacter", 1);
 		Assert.True(CharacterSelect.isShowing && CharacterSelect.isChoosing);
 		Assert.Equal(3, Object.FindObjectsOfType<SelectSphere>().Length);
 		Assert.Equal(0, ActiveSphere());
 		Assert.True(ball.isKinematic);
-		CarryTests.Press("SelectCharacter", -1);
+		Press("SelectCharacter", -1);
 		Assert.Equal(1, ActiveSphere());
-		CarryTests.Press("Special");
+		Press("Special");
 		while (Player.GetPlayer() == kid) Frames(1);
 
 		Player duck = Player.GetPlayer();
@@ -65,9 +65,9 @@ public class CharacterSelectTests : GameTest
 	public void TheRingWrapsAroundBothWays()
 	{
 		Open(Unlocks.kid | Unlocks.duck | Unlocks.house);
-		CarryTests.Press("SelectCharacter", 1);
+		Press("SelectCharacter", 1);
 		Assert.Equal(2, ActiveSphere());
-		CarryTests.Press("SelectCharacter", -1);
+		Press("SelectCharacter", -1);
 		Assert.Equal(0, ActiveSphere());
 	}
 
@@ -76,7 +76,7 @@ public class CharacterSelectTests : GameTest
 	{
 		Player kid = Open(Unlocks.kid | Unlocks.house);
 		Assert.True(kid.rig.isKinematic);
-		CarryTests.Press("Special");
+		Press("Special");
 		Frames(60);
 		Assert.Same(kid, Player.GetPlayer());
 		Assert.False(CharacterSelect.isChoosing || CharacterSelect.isShowing);

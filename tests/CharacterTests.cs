@@ -11,31 +11,13 @@ public class CharacterTests : GameTest
 		ground = Surface(new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
 	}
 
-	static BoxCollider Surface(Vector3 at, Vector3 size)
-	{
-		BoxCollider box = Make<BoxCollider>(at, "Ground");
-		box.size = size;
-		box.gameObject.layer = LayerMask.NameToLayer("Surface");
-		return box;
-	}
-
 	/// <summary>As a scene start does it: a spawner with the prefab and the camera prefab.</summary>
 	static T Spawn<T>(string prefab, Vector3 at) where T : Player
 	{
-		PlayerSpawner spawner = Make<PlayerSpawner>(at);
-		spawner.playerPrefab = Resources.Load<GameObject>("Players/" + prefab).GetComponent<Player>();
-		spawner.cameraPrefab = Resources.Load<GameObject>("Players/CameraPrefab").GetComponent<PlayerCamera>();
+		PlayerSpawner spawner = Spawner(prefab, at);
 		spawner.cameraOffset = new Vector3(0, 4, -12);
 		spawner.Spawn();
 		return (T)Player.GetPlayer();
-	}
-
-	static void Press(string button)
-	{
-		Input.SetButton(button, true);
-		Frames(1);
-		Input.SetButton(button, false);
-		Frames(1);
 	}
 
 	/// <summary>A pickup whose reach trigger the player stands in.</summary>
@@ -172,8 +154,7 @@ public class CharacterTests : GameTest
 		Assert.True(old.transform.Find("LeftFoot/RightFoot/Body/Head").localPosition.y < 0.55f);
 		Assert.True(old.transform.Find("LeftFoot").localEulerAngles.z > 5f);
 
-		Input.SetAxis("SelectCharacter", 1);
-		Press("SelectCharacter");
+		Press("SelectCharacter", 1);
 		Assert.True(old.failAudio.isPlaying);
 		Assert.False(CharacterSelect.isShowing);
 	}

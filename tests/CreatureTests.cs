@@ -25,9 +25,7 @@ public abstract class LevelTest : GameTest, IDisposable
 
 	protected static Kid SpawnKid(Vector3 at)
 	{
-		GameObject ground = Build("Ground", Vector3.down * 0.5f, typeof(BoxCollider));
-		ground.layer = LayerMask.NameToLayer("Surface");
-		ground.GetComponent<BoxCollider>().size = new Vector3(60, 1, 60);
+		Surface(Vector3.down * 0.5f, new Vector3(60, 1, 60));
 		UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Players/CameraPrefab"));
 		return UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Players/KidPrefab"), at, Quaternion.identity).GetComponent<Kid>();
 	}
@@ -57,14 +55,6 @@ public abstract class LevelTest : GameTest, IDisposable
 		return go;
 	}
 
-	protected static BoxCollider Trigger(GameObject go, float size)
-	{
-		BoxCollider box = go.AddComponent<BoxCollider>();
-		box.isTrigger = true;
-		box.size = Vector3.one * size;
-		return box;
-	}
-
 	protected static AudioPlayer Sounds(GameObject go, params string[] clips)
 	{
 		go.AddComponent<AudioSource>();
@@ -84,14 +74,6 @@ public abstract class LevelTest : GameTest, IDisposable
 		T creature = go.AddComponent<T>();
 		creature.thanksPrefab = Prefab("Thanks", typeof(SpriteRenderer), typeof(ThanksAndFarewell));
 		return creature;
-	}
-
-	protected static void Press(string button = "Special")
-	{
-		Input.SetButton(button, true);
-		Engine.Frame();
-		Input.SetButton(button, false);
-		Engine.Frame();
 	}
 
 	/// <summary>Runs frames until done holds (at most max); gives the frames run.</summary>

@@ -14,8 +14,8 @@ public class FollowerTests : GameTest
 		Rigidbody body = go.AddComponent<Rigidbody>();
 		body.isKinematic = true;
 		body.useGravity = false;
-		Level.Trigger(go, 16);
-		Level.Trigger(Level.Obj("Stake", Vector3.zero, go.transform), 1).gameObject.AddComponent<SinPosition>();
+		Trigger(go, 16);
+		Trigger(Level.Obj("Stake", Vector3.zero, go.transform), 1).gameObject.AddComponent<SinPosition>();
 		GameObject face = Level.Obj("Face", Vector3.up, go.transform);
 		face.AddComponent<MBehaviour>();
 		Level.Add<Chomp>(face, "teeth_top");
@@ -86,7 +86,7 @@ public class FollowerTests : GameTest
 	{
 		Kid kid = Level.Kid(Vector3.zero);
 		GameObject go = Level.Obj("Semi", new Vector3(8, -13, 0));
-		Level.Trigger(go, 30);
+		Trigger(go, 30);
 		go.AddComponent<Rigidbody>().isKinematic = true;
 		Level.Add<SinScale>(go, "Sprite");
 		AudioPlayer engine = Level.Sounds(go, "truck_idleStart", "truck_idle");
@@ -147,7 +147,7 @@ public class FollowerTests : GameTest
 		Chaser chaser = MakeChaser(new Vector3(8, 0.5f, 0));
 		GameObject repellant = Level.Obj("Repellant", new Vector3(5, 0.5f, 0));
 		repellant.AddComponent<Repellant>();
-		Level.Trigger(repellant, 1);
+		Trigger(repellant, 1);
 		repellant.SetActive(true);
 		Frames(100);
 		Assert.Empty(kid.GetComponent<FollowQ>().followers);

@@ -23,30 +23,13 @@ public class SceneTests : GameTest
 		Engine.Frame();
 	}
 
-	static void Press(string button)
-	{
-		Input.SetButton(button, true);
-		Engine.Frame();
-		Input.SetButton(button, false);
-		Engine.Frame();
-	}
-
-	static GameObject Ground()
-	{
-		GameObject ground = new GameObject("Ground");
-		ground.layer = LayerMask.NameToLayer("Surface");
-		ground.transform.position = Vector3.down * 0.5f;
-		ground.AddComponent<BoxCollider>().size = new Vector3(200, 1, 40);
-		return ground;
-	}
+	static void Ground() { Surface(Vector3.down * 0.5f, new Vector3(200, 1, 40)); }
 
 	/// <summary>What a level holds: ground, the initializer and a spawner of the kid and its camera.</summary>
 	static SceneInitializer Level(Vector3 spawnAt)
 	{
 		Ground();
-		PlayerSpawner spawner = Make<PlayerSpawner>(spawnAt);
-		spawner.playerPrefab = Resources.Load<GameObject>("Players/KidPrefab").GetComponent<Player>();
-		spawner.cameraPrefab = Resources.Load<GameObject>("Players/CameraPrefab").GetComponent<PlayerCamera>();
+		PlayerSpawner spawner = Spawner("KidPrefab", spawnAt);
 		spawner.cameraOffset = new Vector3(0, 4, -12);
 		spawner.cameraEuler = new Vector3(15, 0, 0);
 		return Make<SceneInitializer>(Vector3.zero);
@@ -115,8 +98,7 @@ public class SceneTests : GameTest
 		Frames(2);
 		Menu menu = UnityEngine.Object.FindObjectOfType<Menu>();
 		Key key = UnityEngine.Object.FindObjectOfType<Key>();
-		Input.SetAxis("SelectCharacter", 1);
-		Press("SelectCharacter");
+		Press("SelectCharacter", 1);
 		Frames(5);
 		Assert.Equal(0f, key.transform.localScale.x, 2);
 		Assert.Equal(Color.white, Fill(UnityEngine.Object.FindObjectOfType<StartButton>()).color);
