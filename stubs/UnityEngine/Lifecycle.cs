@@ -33,8 +33,6 @@ namespace UnityEngine
 			return m;
 		}
 
-		internal static bool Has(object target, string name) { return Find(target.GetType(), name, null) != null; }
-
 		internal static void Send(object target, string name, object arg = null, Type argType = null)
 		{
 			MethodInfo m = Find(target.GetType(), name, argType ?? arg?.GetType());

@@ -187,16 +187,9 @@ namespace UnityEngine
 		{
 			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(t, true);
 			FillEmptyLists(so);
-			if (v.TryGetProperty("name", out JsonElement n) && Fields(t).All(f => f.Name != "name")) so.name = n.GetString();
-			SetMembers(so, Without(v, "name"), ctx);
+			SetMembers(so, v, ctx);
 			Lifecycle.Send(so, "OnEnable");
 			return so;
-		}
-
-		static JsonElement Without(JsonElement v, string key)
-		{
-			Dictionary<string, JsonElement> d = v.EnumerateObject().Where(p => p.Name != key).ToDictionary(p => p.Name, p => p.Value);
-			return JsonSerializer.SerializeToElement(d);
 		}
 
 		internal static GameObject LoadGameObject(JsonElement e, Context ctx)
