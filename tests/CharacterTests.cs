@@ -52,6 +52,7 @@ public class CharacterTests : GameTest
 		Assert.True(p.transform.position.x > 1.5f && v.x > 2.5f, prefab + " at " + p.transform.position);
 		Assert.Equal(0f, p.transform.position.z, 3);
 		Assert.True(p.body.TransformVector(Vector3.right).x < 0, prefab + " faces " + p.body.TransformVector(Vector3.right));
+		Assert.True(p.body.up.y > 0.9f, prefab + " up " + p.body.up);
 		Assert.InRange(p.cam.transform.position.x, p.transform.position.x - 0.5f, p.transform.position.x);
 		Assert.Equal(1f + 4f, p.cam.transform.position.y, 2);
 		Assert.True(new Vector3(p.transform.position.x, 0.02f, 0) == shadow.position);
@@ -59,6 +60,11 @@ public class CharacterTests : GameTest
 		Input.SetAxis("Horizontal", 0);
 		Frames(30);
 		Assert.True(p.rig.velocity.x < v.x * 0.5f);
+
+		Input.SetAxis("Horizontal", -1);
+		Frames(100);
+		Assert.True(p.body.TransformVector(Vector3.right).x > 0, prefab + " faces " + p.body.TransformVector(Vector3.right));
+		Assert.True(p.body.up.y > 0.9f, prefab + " up " + p.body.up);
 	}
 
 	[Fact]

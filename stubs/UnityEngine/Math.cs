@@ -92,7 +92,7 @@ namespace UnityEngine
 			float angle = (float)Math.Acos(Mathf.Clamp(Dot(a, b), -1, 1));
 			if (angle <= maxRadiansDelta || angle < 1e-6f) return b * m;
 			Vector3 axis = Cross(a, b);
-			if (axis.sqrMagnitude < 1e-12f) axis = Cross(a, Math.Abs(a.x) < 0.9f ? right : up);
+			if (axis.sqrMagnitude < 1e-12f) axis = Math.Abs(a.y) < 0.9f ? ProjectOnPlane(up, a) : Cross(a, right);
 			return Quaternion.AngleAxis(maxRadiansDelta * Mathf.Rad2Deg, axis) * a * m;
 		}
 		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
@@ -243,8 +243,7 @@ namespace UnityEngine
 			if (d > 0.999999f) return identity;
 			if (d < -0.999999f)
 			{
-				Vector3 axis = Vector3.Cross(Vector3.right, a);
-				if (axis.sqrMagnitude < 1e-6f) axis = Vector3.Cross(Vector3.up, a);
+				Vector3 axis = Math.Abs(a.y) < 0.9f ? Vector3.ProjectOnPlane(Vector3.up, a) : Vector3.Cross(Vector3.right, a);
 				return AngleAxis(180, axis);
 			}
 			Vector3 c = Vector3.Cross(a, b);
