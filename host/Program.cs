@@ -3,14 +3,15 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// The engine host's part: the two scenes, the frame loop and the input, one stdin line a frame.
+/// The engine host's part: the three scenes, the frame loop and the input, one stdin line a frame.
 /// </summary>
 public static class Program
 {
 	public static void Main()
 	{
 		SceneManager.Register("menu", BuildMenu);
-		SceneManager.Register("cabin", BuildCabin);
+		SceneManager.Register("cabin", () => BuildGround("ReturnPoint"));
+		SceneManager.Register("grid", () => BuildGround("FromRoad"));
 		SceneManager.LoadScene("menu");
 		Engine.Frame();
 
@@ -113,7 +114,8 @@ public static class Program
 		menu.selectAudio = select;
 	}
 
-	static void BuildCabin()
+	/// <summary>Surface ground, the scene start, the kid's spawner and the door the player arrives at.</summary>
+	static void BuildGround(string doorName)
 	{
 		GameObject ground = new GameObject("Ground");
 		ground.layer = LayerMask.NameToLayer("Surface");
@@ -121,6 +123,7 @@ public static class Program
 		ground.AddComponent<BoxCollider>().size = new Vector3(200, 1, 40);
 
 		new GameObject("SceneInitializer").AddComponent<SceneInitializer>();
+		new GameObject("AppInput").AddComponent<AppInput>();
 
 		PlayerSpawner spawner = Make("PlayerSpawner", null, Vector3.up).AddComponent<PlayerSpawner>();
 		spawner.playerPrefab = Resources.Load<GameObject>("Players/KidPrefab").GetComponent<Player>();
@@ -128,6 +131,6 @@ public static class Program
 		spawner.cameraOffset = new Vector3(0, 4, -12);
 		spawner.cameraEuler = new Vector3(15, 0, 0);
 
-		Make("ReturnPoint", null, new Vector3(-4, 1.5f, 0)).AddComponent<Door>();
+		Make(doorName, null, new Vector3(-4, 1.5f, 0)).AddComponent<Door>();
 	}
 }
