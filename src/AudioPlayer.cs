@@ -117,15 +117,14 @@ public class AudioPlayer : MonoBehaviour
 
     public AudioClip GetRandomClip()
     {
-        // Random.value can return 1, giving an index equal to Count.
-        int clipIndex = Mathf.FloorToInt(clips.Count * Random.value);
+        int clipIndex = Random.Range(0, clips.Count);
         return clips[clipIndex];
     }
 
     public void PlayRandomSound(float volume = 1, ulong delay = 0)
     {
         // Picks from clips not played lately; each pick moves to usedClips.
-        int clipIndex = Mathf.FloorToInt(readyClips.Count * Random.value);
+        int clipIndex = Random.Range(0, readyClips.Count);
         AudioClip clip = readyClips[clipIndex];
         PlaySound(clip, volume, delay);
         usedClips.Add(clip);

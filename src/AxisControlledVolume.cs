@@ -42,12 +42,12 @@ public class AxisControlledVolume : MonoBehaviour {
 			
 			float dist = MyMath.multiplyVectors(dif, axis).magnitude;
 			
-			// Below minDist the volume is not full: with min 10 and max 100, dist 10 gives (1 -
-			// 10/90) = 0.89 of maxVolume.
+			// Full volume up to minDist: with min 10 and max 100, dist 55 gives (1 - 45/90) = 0.5 of
+			// maxVolume.
 			dist = Mathf.Clamp(dist, minDist, maxDist);
 			
-			// Reaches zero once dist reaches maxDist-minDist; equal min and max divides by zero.
-			float volume = (1-Mathf.Clamp01(dist/(maxDist-minDist))) * maxVolume;
+			// Reaches zero at maxDist; equal min and max divides by zero.
+			float volume = (1-Mathf.Clamp01((dist-minDist)/(maxDist-minDist))) * maxVolume;
 			
 			audioSource.volume = volume;
 			

@@ -47,9 +47,13 @@ public class Effect : MBehaviour {
 	#endregion foldout region
 	
 	void Awake(){
-		// Effects set up in the editor register themselves; code-made ones are expected to be
-		// added by the caller.
-		if(addedViaEditor){ EffectManager.AddEffect(this, new Effect[0]); }
+		// Effects set up in the editor look up their value, build their data and register
+		// themselves; code-made ones are expected to be added by the caller.
+		if(addedViaEditor){
+			InitValue(targetTransform, componentName, valueName);
+			InitData();
+			EffectManager.AddEffect(this, new Effect[0]);
+		}
 	}
 	
 	public bool InitData(EffectData effectData = null){
@@ -74,10 +78,10 @@ public class Effect : MBehaviour {
 	}
 	
 	public Effect Clone(){
-		Effect clone = new Effect();
+		Effect clone = gameObject.AddComponent<Effect>();
 		clone.InitValue(targetTransform, componentName, valueName);
-		// The clone shares the same EffectData object rather than a copy.
-		clone.InitData(data);
+		// The clone gets a copy of the EffectData, so its setup leaves this effect's data alone.
+		clone.InitData(data.Clone());
 		return clone;
 	}
 
@@ -187,21 +191,39 @@ public class Effect : MBehaviour {
 	
 	#region set value funcs
 	public virtual void SetValue<T>(T value){
-		if (fieldInfo != null){
-			// Writes into valueObj; if that is a boxed struct taken from a parent, the parent
-			// itself is not changed.
+		// A struct holder (such as a Vector3) is a copy, so the path is written afresh instead.
+		if(valueObj is System.ValueType){ SetPath(component, valueName, value); }
+		else if (fieldInfo != null){
 			fieldInfo.SetValue(valueObj, value);
 		} else if (propInfo != null){
 			propInfo.SetValue(valueObj, value, null);
 		}
 	}
+
+	/// <summary>
+	/// Sets the member at a dotted path on o; a struct holding it is read fresh and written back
+	/// into its own holder in turn.
+	/// </summary>
+	static void SetPath(object o, string path, object value){
+		int cut = path.LastIndexOf('.');
+		object holder = cut < 0 ? o : EffectFuncs.GetValueObj(o, path.Substring(0, cut));
+		PropertyInfo pi = holder.GetType().GetProperty(path.Substring(cut + 1));
+		if(pi != null){ pi.SetValue(holder, value, null); }
+		else{ holder.GetType().GetField(path.Substring(cut + 1)).SetValue(holder, value); }
+		if(cut >= 0 && holder is System.ValueType){ SetPath(o, path.Substring(0, cut), holder); }
+	}
 	#endregion set value funcs
 	
+	float pausedAt;
+
 	public void Pause(){
+		if(state != EffectState.inactive){ pausedAt = Time.time; }
 		state = EffectState.inactive;
 	}
 	
 	public void Resume(){
+		// The paused time is not run time, so timed motion and completion go on from where they were.
+		if(state == EffectState.inactive){ data.startTime += Time.time - pausedAt; }
 		state = EffectState.active;
 	}
 
@@ -212,6 +234,8 @@ public class Effect : MBehaviour {
 		if(setAs != state || forceSet){
 			switch(setAs){
 			case EffectState.active:
+				// An imitator shares its source's data, which the source sets up itself.
+				if(this is ImitationEffect){ break; }
 				data.startTime = Time.time;
 				// Going active re-reads the live value and stores it as the default that Reset
 				// returns to.

@@ -50,8 +50,8 @@ public class EffectData {
 	}
 	
 	/// <summary>
-	/// Relative targets are offset from startValue: start 3, target 2 gives 5, or 1 with
-	/// plusOrMinus -1.
+	/// Relative targets are offset from startValue: start 3, target 2 gives 5, or -1 with
+	/// plusOrMinus -1 (target less start).
 	/// </summary>
 	public float GetRelativeTarget(ValueData<float> valueData, bool isRelative, int plusOrMinus = 1){
 		if(isRelative){ return valueData.target + (valueData.startValue * plusOrMinus); }

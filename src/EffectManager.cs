@@ -104,6 +104,7 @@ public class EffectManager : MBehaviour {
   /// Update on it.
   /// </summary>
   static public Effect AddEffect(Effect e, params Effect[] delayedBy){
+		FindSelf();
 		e.enabled = false;
 		bool isDelayed = SetDelays(e, delayedBy);
 
@@ -129,7 +130,8 @@ public class EffectManager : MBehaviour {
 		FindSelf();
     ImitationEffect newEffect = onTransform.gameObject.AddComponent<ImitationEffect>();
     newEffect.InitValue(onTransform, componentName, valueName);
-    newEffect.InitData(imitate.data);
+    // Shares the source's data as it is; InitData would overwrite its value with this one's.
+    newEffect.data = imitate.data;
     newEffect.removeOnComplete = imitate.removeOnComplete;
     newEffect.destroyGameObj = imitate.destroyGameObj;
     newEffect.targetIsRelative = imitate.targetIsRelative;

@@ -14,10 +14,14 @@ public class AmbientMotionTests : GameTest
 	[Fact]
 	public void SpinTurnsByItsRatePerSecond()
 	{
-		Spin spin = Make<Spin>(Vector3.zero);
+		Spin spin = Make<Spin>(Vector3.zero), tumble = Make<Spin>(Vector3.zero);
 		spin.rate = new Vector3(0, 90, 0);
+		tumble.rate = new Vector3(90, 0, 0);
 		Frames(60);
 		Assert.Equal(90f, spin.transform.localEulerAngles.y, 1);
+		// Past 90 degrees on X the turn goes on.
+		Frames(30);
+		Assert.Equal(135f, Turned(tumble.transform), 1);
 	}
 
 	[Fact]

@@ -91,6 +91,15 @@ public class AudioTests : GameTest
 		Assert.Equal(0.7f, ap.audioSrc.volume);
 		Frames(35);
 		Assert.Null(Playing(ap));
+		// The sound that comes due leaves the queue even when the play drops an earlier entry.
+		ap.PlaySound("a");
+		ap.PlaySoundAfterClip("a", "b", 1, 0, true);
+		ap.PlaySoundAfterClip("b", "a");
+		Frames(35);
+		Assert.Equal("b", Playing(ap));
+		ap.PlaySound("a");
+		Frames(35);
+		Assert.Null(Playing(ap));
 	}
 
 	[Fact]
@@ -210,10 +219,10 @@ public class AudioTests : GameTest
 		GameObject kid = Object.Instantiate(Resources.Load<GameObject>("Players/KidPrefab"));
 		kid.transform.position = new Vector3(55, 0, 30);
 		Frames(1);
-		Assert.Equal((1 - 55 / 90f) * 0.8f, src.volume, 3);
+		Assert.Equal((1 - 45 / 90f) * 0.8f, src.volume, 3);
 		kid.transform.position = new Vector3(-5, 0, 0);
 		Frames(1);
-		Assert.Equal((1 - 10 / 90f) * 0.8f, src.volume, 3);
+		Assert.Equal(0.8f, src.volume, 3);
 		kid.transform.position = new Vector3(120, 0, 0);
 		Frames(1);
 		Assert.Equal(0f, src.volume);

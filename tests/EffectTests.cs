@@ -39,6 +39,39 @@ public class EffectTests : GameTest
 		Frames(20);
 		Assert.Equal(0f, src.volume);
 		Assert.False(fade);
+		// A member of a struct such as the position's y is written back into its holder.
+		Effect lift = EffectManager.AddEffect(go.transform, "AudioPlayer", "transform.position.y");
+		lift.motion.DefineAsApproachMotion(2, 1);
+		Frames(36);
+		Assert.Equal(1f, go.transform.position.y);
+		Assert.False(lift);
+	}
+
+	[Fact]
+	public void AnEffectPlacedInTheEditorSetsItselfUpAndRunsWithoutAManagerInTheScene()
+	{
+		MBehaviour mb = Make<MBehaviour>(Vector3.zero);
+		mb.gameObject.SetActive(false);
+		Effect e = mb.gameObject.AddComponent<Effect>();
+		e.addedViaEditor = true;
+		e.targetTransform = mb.transform;
+		e.componentName = "MBehaviour";
+		e.valueName = "x";
+		mb.gameObject.SetActive(true);
+		Frames(31);
+		Assert.Equal(0.5f, mb.x, 3);
+	}
+
+	[Fact]
+	public void ACloneSitsBesideItsEffectAndLeavesItsDataAlone()
+	{
+		MBehaviour mb = Make<MBehaviour>(Vector3.zero);
+		Effect e = OnX(mb);
+		Frames(31);
+		mb.x = 3;
+		Effect clone = e.Clone();
+		Assert.Same(mb.gameObject, clone.gameObject);
+		Assert.Equal(0.5f, e.data.value.value, 3);
 	}
 
 	// Half a second of motion from x = 1.
@@ -180,6 +213,14 @@ public class EffectTests : GameTest
 		Same(new Vector3(2, 1, 2), mb.transform.localScale);
 		Assert.False(src);
 		Assert.False(imitator);
+		// Added to a running source, an imitator leaves the source's value alone.
+		src = EffectManager.AddEffect(mb.transform, "MBehaviour", "x");
+		src.motion.DefineAsApproachMotion(2, 1);
+		Frames(16);
+		EffectManager.AddImitator(src, "y");
+		Frames(20);
+		Same(new Vector3(1, 1, 0), mb.transform.position);
+		Assert.False(src);
 	}
 
 	[Fact]
@@ -219,6 +260,22 @@ public class EffectTests : GameTest
 		paused.Resume();
 		Frames(10);
 		Same(new Vector3(2, 1, 0), mb.transform.position);
+	}
+
+	[Fact]
+	public void PausedTimeDoesNotCountAsRunTime()
+	{
+		MBehaviour mb = Make<MBehaviour>(Vector3.zero);
+		Effect e = OnX(mb);
+		e.motion.DefineAsApproachMotion_Timed(1, 1);
+		e.complete.DefineAsTimeLimit(1);
+		Frames(31);
+		e.Pause();
+		Frames(60);
+		e.Resume();
+		Frames(1);
+		Assert.Equal(31 / 60f, mb.x, 3);
+		Assert.True(e);
 	}
 
 	[Fact]
