@@ -143,7 +143,7 @@ public class Chaser : Follower {
 		dir = dir.normalized;
 		float speedAligned = Vector3.Dot(speed.normalized, dir.normalized);
 		// Head-on gives 1; perpendicular or reversed travel raises acceleration up to 2.5 times.
-		float accelAdjustment = 1f + (1f - Mathf.Abs(speedAligned)) * 1.5f; // extra dampening when direction changes significantly
+		float accelAdjustment = 1f + (1f - Mathf.Clamp01(speedAligned)) * 1.5f; // extra dampening when direction changes significantly
 		speed = Vector3.MoveTowards(speed, moveSpeed * dir, Time.deltaTime * accel * accelAdjustment);
 		transform.position += speed * Time.deltaTime;
 	}

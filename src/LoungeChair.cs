@@ -139,6 +139,7 @@ public class LoungeChair : Interactable
         if ((Mathf.Abs(vert) + Mathf.Abs(horiz)) >= 0.1f)
         {
             SetState(SeatState.nothing);
+            StartHighlight();
         }
     }
 

@@ -16,7 +16,7 @@ public class PhysicsTrigger : MonoBehaviour {
 		if(other.transform != transform.parent) {
 			Rigidbody rb = other.transform.GetComponent<Rigidbody>();
 			// A collider without a Rigidbody falls back to its parent's.
-			rb = (rb == null) ? other.transform.parent.GetComponent<Rigidbody>() : rb ;
+			rb = (rb == null && other.transform.parent != null) ? other.transform.parent.GetComponent<Rigidbody>() : rb ;
 			if(rb != null) {
 				if (!rb.isKinematic)
 					rb.AddForce(transform.TransformDirection(forceDirection) * force, forceMode);

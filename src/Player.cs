@@ -389,9 +389,8 @@ public class Player : MBehaviour
 
         // Vertical Force
         Vector3 yForce = Vector3.ProjectOnPlane(transform.forward, groundNormal);
-        // Uses the multiplier already reduced by the horizontal wall check, so a wall on the side
-        // also shortens the forward probe. The force itself restarts from baseMultiplier.
-        castDistance = Mathf.Abs(vAxis * acceleration * multiplier * 0.05f);
+        // Probes from baseMultiplier too, so a wall on the side does not shorten the forward probe.
+        castDistance = Mathf.Abs(vAxis * acceleration * baseMultiplier * 0.05f);
         multiplier = AdjustMultiplierAgainstWall(yForce * Mathf.Sign(vAxis), baseMultiplier, castDistance);
         rig.AddForce(yForce * vAxis * acceleration * multiplier, ForceMode.Acceleration);
     }

@@ -10,9 +10,8 @@ public static class Rigidbodies {
 		velocities.Clear();
 		Rigidbody[] RBs = Object.FindObjectsOfType<Rigidbody>();
 		foreach(Rigidbody rb in RBs) {
-			// Stored for every body, ignored ones included, so the indices match the loop in
-			// WakeUpAll.
-			velocities.Add(rb.velocity);
+			// Stored for every body, ignored ones included, keyed by the body itself for WakeUpAll.
+			velocities[rb] = rb.velocity;
 			if(rb.tag != "IgnoreGlobalCommands") {
 				rb.isKinematic = true;
 			}
@@ -29,16 +28,14 @@ public static class Rigidbodies {
 	/// Transforms everything in the game currently into active physics bodies
 	/// </summary>
 	public static void WakeUpAll() {
-		int i = 0;
 		Rigidbody[] RBs = Object.FindObjectsOfType<Rigidbody>();
 		foreach(Rigidbody rb in RBs) {
 			if (rb.tag != "IgnoreGlobalCommands") {
 				rb.isKinematic = false;
-				// Assumes FindObjectsOfType returns the same bodies in the same order as at
-				// SleepAll.
-				rb.velocity = velocities[i];
+				// A body that was not there at SleepAll keeps its own velocity.
+				Vector3 v;
+				if(velocities.TryGetValue(rb, out v)) rb.velocity = v;
 			}
-			i++;
 		}
 
 		//Deal with weirdo Chasers
@@ -49,5 +46,5 @@ public static class Rigidbodies {
 	}
 
 	//Storage property for resetting velocities of objects
-	static private List<Vector3> velocities = new List<Vector3>();
+	static private Dictionary<Rigidbody, Vector3> velocities = new Dictionary<Rigidbody, Vector3>();
 }

@@ -161,8 +161,8 @@ public class SceneInitializer : MonoBehaviour {
       System.Collections.Generic.List<Door> doors = TransferData.FindDoors(TransferData.arriveAt);
 
       if(doors.Count > 0){
-      // Picks a random matching door; Random.value below 1 keeps the index under Count.
-      int i = Mathf.FloorToInt(Random.value*doors.Count);
+      // Picks a random matching door; the integer range leaves out Count.
+      int i = Random.Range(0, doors.Count);
       Door dest = doors[i];
         dest.PositionPlayer(TransferData.transferPlayer);
         dest.ArrivedAt(); TransferData.transferPlayer.HasBeenTransferred();

@@ -87,7 +87,7 @@ public class SelectSphere : MBehaviour {
      //Start Reveal Effects
 	  transform.localScale = Vector3.zero;
 	  if(revealEffects == null){
-       AddScaleEffects(defaultScale.x, 0.5f, true);
+       revealEffects = AddScaleEffects(defaultScale.x, 0.5f).ToArray();
      }else{
      	EffectManager.ResetEffects(revealEffects);
      }

@@ -26,7 +26,7 @@ public class Vacuum : MonoBehaviour {
 	void OnTriggerStay (Collider other) {
 		if(other.transform != transform.parent) {
 			Rigidbody rb = other.transform.GetComponent<Rigidbody>();
-			rb = (rb == null) ? other.transform.parent.GetComponent<Rigidbody>() : rb ;
+			rb = (rb == null && other.transform.parent != null) ? other.transform.parent.GetComponent<Rigidbody>() : rb ;
 			if(rb != null) {
 				GetVacuumforce(other.transform);
 				rb.AddForce(vacuumForce, forceMode);
