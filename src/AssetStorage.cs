@@ -100,15 +100,16 @@ public class AssetStorage : ScriptableObject
 	public void SetName(ScriptableObject asset, string name)
 	{
 		ScriptableObject o = GetAsset(name);
-		// Refuses a name that another stored asset uses. An asset that is not stored writes to
-		// index 0, the first slot.
+		// Refuses a name that another stored asset uses. An asset that is not stored keeps the
+		// names untouched.
 		if (o != null && o != asset)
 		{
 			Debug.LogError("The name " + name + " is already in use by another object stored here, use a different one.");
 			return;
 		}
-		int i = GetIndex(asset);
-		names[i] = name;
+		int i = assets.IndexOf(asset);
+		if (i >= 0)
+			names[i] = name;
 		asset.name = name;
 	}
 }

@@ -108,15 +108,15 @@ public class Layer : MonoBehaviour
         {
             if (!ListFunc.NullFull(tiles[tx]))
             {
-                // The X shift is tested once per non-empty column at z 0, and the Z shift per
-                // occupied cell with the X shift left out.
+                // The X shift is tested once per non-empty column at z 0, and each occupied cell
+                // with both shifts, as RemoveNudgedOffTiles tests it.
                 if (!options.TileAllowed(tx + nudgeX, 0)) return true;
 
                 for (int tz = 0; tz < tiles[tx].Count; tz++)
                 {
                     if (tiles[tx][tz] != null)
                     {
-                        if (!options.TileAllowed(tx, tz + nudgeZ)) return true;
+                        if (!options.TileAllowed(tx + nudgeX, tz + nudgeZ)) return true;
                     }
                 }
             }
@@ -218,9 +218,9 @@ public class Layer : MonoBehaviour
     private void AddWidth(int index, List<List<MapObject>> list)
     {
         List<MapObject> toAdd = new List<MapObject>();
-        // New columns get depth + 1 cells, one more than the others; ResizeDepth then evens every
-        // column to the same length.
-        ListFunc.FillList(toAdd, null, depth + 1);
+        // New columns get as many cells as the others; ResizeDepth then grows every column to the
+        // new depth.
+        ListFunc.FillList(toAdd, null, depth);
         list.Add(toAdd);
     }
 
@@ -239,7 +239,7 @@ public class Layer : MonoBehaviour
         for (int tz = 0; tz < tiles.Count; tz++)
         {
             List<MapObject> row = tiles[tz];
-            // Depth is read per column because columns may differ in length, e.g. after AddWidth.
+            // Depth is read per column because columns may differ in length.
             currDepth = row.Count;
             addAmount = (int)MyMath.negOrPos(newDepth - currDepth);
 
@@ -305,7 +305,13 @@ public class Layer : MonoBehaviour
                     else
                     {
                         AddObject(o.transform.position, o);
-                        if (o is Tile)
+                        // A child in a cell the options forbid is destroyed at once, which moves
+                        // the next child to this index.
+                        if (o == null)
+                        {
+                            i--;
+                        }
+                        else if (o is Tile)
                         {
                             if ((o as Tile).isReplacement)
                             {
@@ -348,12 +354,15 @@ public class Layer : MonoBehaviour
             }
             tiles[tileX][tileZ] = t;
 
-            // Reached when t is null, since only the transform work above is guarded against null.
-            t.coords = TileCoords.CreateNew(this, tileX, tileZ);
+            // A null t only clears the cell.
+            if (t != null)
+            {
+                t.coords = TileCoords.CreateNew(this, tileX, tileZ);
 
-            t.InitDefaultMaterial();
+                t.InitDefaultMaterial();
+            }
         }
-        else
+        else if (t != null)
         {
             // Objects placed in cells the options forbid are destroyed instead of being kept.
             DestroyImmediate(t.gameObject);

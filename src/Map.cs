@@ -110,13 +110,17 @@ public class Map : MonoBehaviour
 	    if (layers.Count == 0)
 	        Initialize();
 
-	    int index = 0;
-	    foreach (Layer l in layers)
+	    for (int index = 0; index < layers.Count; index ++)
 	    {
 	        // A null entry is rebuilt in place so the reload can go on; the replacement keeps the
 	        // same index.
-	        if (l == null)
+	        if (layers[index] == null)
 	            ReplaceLayer(index);
+	        Layer l = layers[index];
+
+	        // Falls back to the bottom layer when no active layer has been set.
+	        if (activeLayer == null)
+	            activeLayer = l;
 
 	        l.ReloadObjects(onlyIfEmpty);
 
@@ -127,13 +131,7 @@ public class Map : MonoBehaviour
 	        else {
 	            l.UpdateLayerMaterial(l.index > activeLayer.index);
 	        }
-
-	        index ++;
 	    }
-
-	    // Falls back to the bottom layer when no active layer has been set.
-	    if (activeLayer == null)
-	        activeLayer = layers[0];
 
 	    layersReloaded = true;
 	}
@@ -284,7 +282,7 @@ public class Map : MonoBehaviour
 	                    // before snapping.
 	                    float offZ = settings.filledTiles[0].Length -1 - col;
 	                    float offX = settings.filledTiles.Length -1 - row;
-	                    Vector3 hPoint = SnapToGrid(position + rotation * new Vector3((offX - 1) * options.tileSize.x, offZ * options.tileSize.z, 0));
+	                    Vector3 hPoint = SnapToGrid(position + rotation * new Vector3((offX - 1) * options.tileSize.x, 0, offZ * options.tileSize.z));
 	                    TileCoords tc = SnapToTileCoords(hPoint);
 
 	                    // Only newly filled cells trigger tidying, with reach 1.
@@ -309,8 +307,8 @@ public class Map : MonoBehaviour
 
 	public Plane GetActivePlane ()
 	{
-	    // The plane height uses a fixed 0.5 per layer, not tileSize.y.
-	    return new Plane(Vector3.up, Vector3.up * (float)activeLayer.index * 0.5f);
+	    GetOptions(false);
+	    return new Plane(Vector3.up, Vector3.up * (float)activeLayer.index * options.tileSize.y);
 	}
 
 	public Layer AddLayer ()
@@ -322,8 +320,7 @@ public class Map : MonoBehaviour
 	    layer.index = layers.Count -1;
 	    lGo.name = "Layer " + GEN.ZeroPrefixedNumber(4, layer.index.ToString());
 	    lGo.transform.parent = transform;
-	    // AddLayer stacks layers by tileSize.y, but InsertLayer and RefreshLayerIndexes use a
-	    // fixed 0.5, so heights match only when tileSize.y is 0.5.
+	    // Layers are stacked by tileSize.y, here as in InsertLayer and RefreshLayerIndexes.
 	    lGo.transform.localPosition = Vector3.zero + Vector3.up * (float)layer.index * options.tileSize.y;
 
 	    return layer;
@@ -331,6 +328,7 @@ public class Map : MonoBehaviour
 
 	void InsertLayer (int index = 0)
 	{
+	    GetOptions(false);
 	    GameObject lGo = new GameObject();
 	    Layer layer = lGo.AddComponent<Layer>();
 
@@ -338,7 +336,7 @@ public class Map : MonoBehaviour
 	    layer.index = index;
 	    lGo.name = "Layer " + GEN.ZeroPrefixedNumber(4, layer.index.ToString());
 	    lGo.transform.parent = transform;
-	    lGo.transform.localPosition = Vector3.zero + Vector3.up * (float)layer.index * 0.5f;
+	    lGo.transform.localPosition = Vector3.zero + Vector3.up * (float)layer.index * options.tileSize.y;
 	}
 
 	void ReplaceLayer (int index = 0)
@@ -349,11 +347,12 @@ public class Map : MonoBehaviour
 
 	public void RefreshLayerIndexes ()
 	{
+	    GetOptions(false);
 	    for (int i = 0; i < layers.Count; i ++) {
 	        Layer layer = layers[i];
 	        layer.index = i;
 	        layer.gameObject.name = "Layer " + GEN.ZeroPrefixedNumber(4, layer.index.ToString());
-	        layer.transform.localPosition = Vector3.zero + Vector3.up * (float)layer.index * 0.5f;
+	        layer.transform.localPosition = Vector3.zero + Vector3.up * (float)layer.index * options.tileSize.y;
 	    }
 	}
 
@@ -405,9 +404,9 @@ public class Map : MonoBehaviour
 	            return null;
 
 	        int last = layers.Count -1;
-	        // Starts at the current last index, so one more layer is added than the gap needs,
-	        // e.g. 3 layers and index 5 adds layers 3, 4 and 5, leaving 6 layers.
-	        for (int i = last; i <= index; i ++)
+	        // Adds the missing layers up to the index, e.g. 3 layers and index 5 adds layers 3, 4
+	        // and 5, leaving 6 layers.
+	        for (int i = last; i < index; i ++)
 	            AddLayer();
 	    }
 	    return layers[index];
@@ -429,15 +428,14 @@ public class Map : MonoBehaviour
 	{
 	    // Trailing empty layers are dropped before the index is checked, never below index 1, so
 	    // layer 0 always survives; a requested index above the new count is then refilled.
-	    RemoveEmptyLayers(Mathf.Clamp(index, 1, layers.Count-1));
+	    RemoveEmptyLayers(Mathf.Max(1, Mathf.Min(index, layers.Count-1)));
 	    if (index < 0)
 	        return;
 
 	    if (index > layers.Count-1)
 	    {
-	        // Same counting as GetLayer: with 2 layers and index 3, three layers are added, giving
-	        // 5.
-	        for (int i = layers.Count -1; i <= index; i ++)
+	        // Same counting as GetLayer: with 2 layers and index 3, two layers are added, giving 4.
+	        for (int i = layers.Count -1; i < index; i ++)
 	            AddLayer();
 	    }
 
@@ -714,13 +712,7 @@ public class Map : MonoBehaviour
 	        if (!options.lockToGround || OverGround(tileX, tileZ, activeLayer))
 	        {
 
-	            Tile newTile = null;
-
-	            if (!Application.isEditor) {
-
-	            newTile = Instantiate(tilePrefab);
-	            }
-
+	            Tile newTile = Instantiate(tilePrefab);
 
 	            newTile.SetTerrainType(meshSet.defaultTerrainType);
 	            newTile.setPickedBy = TilePicker.spb;
@@ -891,6 +883,7 @@ public class Map : MonoBehaviour
 
 	public void RefreshBorder ()
 	{
+	    GetOptions(false);
 	    foreach (Layer l in layers)
 	    {
 	        RefreshRow(1, l);

@@ -43,7 +43,8 @@ public class MapMerger
 			}
 		}
 		// Welding shared vertices happens on the world-space lists, after every tile is collected.
-		MergeVertices(ref _vertices, ref _triangles, ref _normals);
+		if (removeOverlap)
+			MergeVertices(ref _vertices, ref _triangles, ref _normals);
 		CreateMesh(_vertices, _triangles, _normals);
 	}
 

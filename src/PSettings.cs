@@ -87,7 +87,7 @@ public class PSettings : ScriptableObject
 		// Prepare for outer loop
 		ListFunc.ResizeArray(ref filledTiles, w);
 		// Create new array objects that are empty to fill in with new bool array
-		for (int x = width - 1; x < w; x++)
+		for (int x = 0; x < w; x++)
 		{
 			if (filledTiles[x] == null)
 			{

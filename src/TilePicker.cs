@@ -90,7 +90,7 @@ public class TilePicker
 
 	/// <summary>
 	/// This compares the same cell on the layers one index below and one above. A disallowed cell
-	/// sets both flags, even when there is no layer there.
+	/// sets the flag of each of those layers that exists.
 	/// </summary>
 	public static MatchType ScanVertical(ref MatchType mt, int tileX, int tileZ, Layer layer, Map map, MatchType higherType, MatchType lowerType)
 	{
@@ -98,7 +98,7 @@ public class TilePicker
 		for (int i = -1; i <= 1; i += 2)
 		{
 			other = map.GetLayer(layer.index + i, false);
-			if ((other != null && other.GetTile(tileX, tileZ) != null) || !options.TileAllowed(tileX, tileZ))
+			if (other != null && (other.GetTile(tileX, tileZ) != null || !options.TileAllowed(tileX, tileZ)))
 				mt |= PickType(i, lowerType, higherType);
 		}
 		return mt;
@@ -262,8 +262,7 @@ public class TilePicker
 			// if there is also something BELOW it, make an underwall
 			int cn =  CountNeighbours(tileX, tileZ, layer, TerrainType.none);
 
-			// lowerLayer can be null here, since only a disallowed cell sets Bottom without a
-			// lower layer. CountNeighbours would then fail inside GetTile.
+			// Bottom is set only when there is a lower layer.
 			if (TypeContains(ceilingType, MatchType.Bottom) && 
 				CountNeighbours(tileX, tileZ, lowerLayer, TerrainType.none) != cn)
 			{

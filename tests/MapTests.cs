@@ -53,6 +53,9 @@ public class MapTests : GameTest
 		Assert.Contains(swapped, map.layers[0].replacements);
 		map.AddTilesAt(5, 5, 0, 1);
 		Assert.Equal(TileType.Mid, map.GetTile(4, 6, 0).tileType);
+		// No object only clears the cell.
+		map.layers[0].AddTile(5, 5, null);
+		Assert.Null(map.GetTile(5, 5, 0));
 	}
 
 	[Fact]
@@ -87,6 +90,7 @@ public class MapTests : GameTest
 		Assert.Equal(6, map.layers[0].width);
 		Assert.Equal(8, Count(0));
 
+		map.AddTilesAt(6, 3, 0, 0);
 		map.AddTilesAt(-1, 3, 0, 1);
 		Assert.Equal(8, Count(0));
 
@@ -105,15 +109,15 @@ public class MapTests : GameTest
 	public void LayersTintResizeNudgeReloadAndSnap()
 	{
 		Assert.Equal(new Vector3(0, 0.5f, 0), map.AddLayer().transform.localPosition);
-		// Asking for a missing layer adds up to one past it.
+		// Asking for a missing layer adds the layers up to it.
 		Assert.Equal(3, map.GetLayer(3, true).index);
-		Assert.Equal(5, map.layers.Count);
+		Assert.Equal(4, map.layers.Count);
 		Assert.Null(map.GetLayer(7));
-		// Choosing a layer drops the empty ones above it and keeps one spare above.
+		// Choosing a layer drops the empty ones above it and adds those up to it.
 		Paint(0);
 		Assert.Single(map.layers);
 		Paint(1);
-		Assert.Equal(3, map.layers.Count);
+		Assert.Equal(2, map.layers.Count);
 		Assert.Same(map.layers[1], map.activeLayer);
 
 		GEN.mapEditorIsOpen = true;
@@ -165,6 +169,30 @@ public class MapTests : GameTest
 	}
 
 	[Fact]
+	public void ReloadRebuildsAMissingLayerFallsBackToTheBottomOneAndDropsEachForbiddenTile()
+	{
+		map.AddTilesAt(5, 5, 0, 1);
+		map.AddLayer();
+		map.layers[1] = null;
+		map.activeLayer = null;
+		map.maxX = 6;
+		map.ReloadLayers();
+		Assert.Same(map.layers[0], map.activeLayer);
+		Assert.True(map.layers[1]);
+		Assert.Equal(6, Count(0));
+		Assert.Equal(6, map.layers[0].transform.childCount);
+	}
+
+	[Fact]
+	public void LayersStackByTileHeightAndACopiedMapLoadsItsOptions()
+	{
+		Object.Instantiate(map).RefreshBorder();
+		options.tileSize = Vector3.one;
+		map.Nudge(0, 1, 0);
+		Assert.Equal(Vector3.up, map.layers[1].transform.localPosition);
+	}
+
+	[Fact]
 	public void PlaceableFillsItsFootprintAndIsRemovedFromEveryCell()
 	{
 		map.AddTilesAt(5, 5, 0, 1);
@@ -188,6 +216,9 @@ public class MapTests : GameTest
 		Assert.Equal(new[] { false, true, true, false }, Enumerable.Range(3, 4).Select(x => layer.GetObject(x, 5) == p));
 		Assert.Equal(at, p.transform.position);
 		Assert.Same(layer.transform, p.transform.parent);
+		settings.SetSize(2, 2);
+		map.FillSpots(settings, p, at, Quaternion.identity, layer);
+		Assert.Same(p, layer.GetObject(5, 6));
 
 		p.GenerateBoxCollision();
 		Frames(1);
@@ -207,6 +238,8 @@ public class MapTests : GameTest
 		Assert.Equal((3, 2), (s.filledTiles.Length, s.filledTiles[2].Length));
 		Assert.True(s.filledTiles[0][0]);
 		Assert.True(s.hasDimension());
+		s.GuessFilledTileSettings(new UnityEngine.Bounds(Vector3.zero, new Vector3(2, 1, 1)), new GameObject().transform);
+		Assert.Equal((2, 1, 2), (s.width, s.depth, s.filledTiles.Length));
 		s.Resize(0, -2);
 		Assert.Equal((1, 1, 1), (s.width, s.depth, s.filledTiles.Length));
 		Transform turned = new GameObject().transform;
