@@ -112,6 +112,9 @@ public static class MyMath
 	public static Vector3 RotateAroundPivot(Vector3 point, Vector3 pivot, Quaternion angle)
 	{
 		Vector3 dir = point - pivot;
+		// A rotation from Vector3.zero has no defined direction. The result rests on how
+		// FromToRotation handles a zero vector.
+		angle = angle * Quaternion.FromToRotation(Vector3.zero, dir);
 		return angle * dir + pivot;
 	}
 
