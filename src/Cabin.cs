@@ -81,7 +81,7 @@ public class Cabin : Player {
     }
 
     void CloseDoor() {
-        var opener = EffectManager.AddEffect(door, "MBehaviour", "eulerY");
+        var opener = EffectManager.AddEffect(door, "MBehaviour", "localEulerY");
         opener.removeOnComplete = true;
         opener.targetIsRelative = false;
         opener.setValueAbsolutely = true;

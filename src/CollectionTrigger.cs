@@ -40,8 +40,9 @@ public class CollectionTrigger : MonoBehaviour
 
     internal virtual void IsCollected()
     {
-        // The guard keeps the altar from counting the same spot twice.
-        if (isCollected == false)
+        // The guard keeps the altar from counting the same spot twice; a spot marked collected in
+        // the scene still counts once.
+        if (collecting != CollectState.full)
         {
             collecting = CollectState.full;
             isCollected = true;

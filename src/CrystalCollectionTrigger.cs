@@ -51,7 +51,7 @@ public class CrystalCollectionTrigger : CollectionTrigger
 
     void OnTriggerExit(Collider other)
     {
-        // Both branches release the spot the same way, whatever layer leaves.
+        // Only the holder leaving releases the spot; others passing through leave it held.
         if (isCollected == true && notifyAltar.hasSpawned == false)
         {
             if (other.gameObject.layer == LayerMask.NameToLayer("Player") && currentIsPlayer == true)
@@ -60,7 +60,7 @@ public class CrystalCollectionTrigger : CollectionTrigger
                 currentIsPlayer = false;
                 LostCollection();
             }
-            else
+            else if (other.transform == collectTransform)
             {
                 currentHolder = null;
                 currentIsPlayer = false;

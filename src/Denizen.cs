@@ -69,8 +69,8 @@ public class Denizen : Pickup
     internal virtual void SetHappy(bool isHappy, bool sayingHi = true)
     {
         animator.SetBool("isHappy", isHappy);
-        // Needs a child HELLO; without one hello stays null.
-        hello.enabled = sayingHi;
+        // Without a child HELLO, hello stays null and there is no sign to show.
+        if (hello != null) hello.enabled = sayingHi;
     }
 
     internal virtual void HandleTriggerEnter(Collider other)

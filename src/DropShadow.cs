@@ -44,6 +44,6 @@ public class DropShadow : MBehaviour
         // minScaleDist 20 gives half of the range.
         float adjScale = Mathf.Clamp01(Mathf.Clamp(Mathf.Abs(transform.localPosition.y) - fullScaleDist, 0f, Mathf.Abs(transform.localPosition.y)) / minScaleDist);
 
-        transform.localScale = (minScale + ((1-adjScale)*(1 - minScale)) + fullScaleDist) * defaultScale;
+        transform.localScale = (minScale + ((1-adjScale)*(1 - minScale))) * defaultScale;
     }
 }

@@ -69,7 +69,7 @@ public class Duck : Player
     void ApplyAirDrag()
     {
         Vector3 maxDrag = -Vector3.ProjectOnPlane(rig.velocity, Vector3.up).normalized;
-        float magnitude = rig.velocity.magnitude * airDrag * Time.deltaTime;
+        float magnitude = Vector3.ProjectOnPlane(rig.velocity, Vector3.up).magnitude * airDrag * Time.deltaTime;
         rig.AddForce(magnitude * maxDrag, ForceMode.VelocityChange);
     }
 

@@ -130,6 +130,10 @@ public class Follower : Interactable
     internal virtual void Follow()
     {
         CorrectFollowTransform();
+        if (_fTransform == null)
+        {
+            return;
+        }
         Movement();
 
         // canLoseFollow is not checked here, so a distant follower is still dropped once

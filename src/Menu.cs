@@ -108,10 +108,10 @@ public class Menu : MonoBehaviour
 		currentEuler = Vector3.MoveTowards(currentEuler, targetEuler, Time.deltaTime * rotateSpeed * (1 - (dist / rotationIncrement) + 0.5f));
 		transform.rotation = Quaternion.Euler(currentEuler);
 
-		// This runs every frame once inside 45 degrees, so the activation and the select sound
-		// repeat until the turn ends.
-		if (ReadyForInput(lastDir))
+		// This runs once a turn, on the first frame inside 45 degrees.
+		if (!activated && ReadyForInput(lastDir))
 		{
+			activated = true;
 			ActivateButtons(activeButts[0].isStartButton, !activeButts[0].isStartButton);
 			selectAudio.Play();
 			ActivateKeys(true);
@@ -121,9 +121,11 @@ public class Menu : MonoBehaviour
 	}
 
 	bool isRotating = false;
+	bool activated = false;
 	void StartRotate()
 	{
 		isRotating = true;
+		activated = false;
 	}
 	void EndRotate()
 	{

@@ -10,9 +10,10 @@ public class NotifyBeast : MonoBehaviour {
     private AudioPlayer audioPlayer;
 
     /// <summary>
-    /// This is a set, so a body with several colliders is counted once.
+    /// A body is listed once for each of its colliders inside, so it stays inside until the last
+    /// one leaves.
     /// </summary>
-    HashSet<Rigidbody> contains = new HashSet<Rigidbody>();
+    List<Rigidbody> contains = new List<Rigidbody>();
 
 
     void Start() {
@@ -24,7 +25,7 @@ public class NotifyBeast : MonoBehaviour {
         if (other.transform != transform.parent) {
             var rig = other.transform.GetComponent<Rigidbody>();
             // If the collider has no Rigidbody, the one on its parent is used.
-            rig = rig == null ? other.transform.parent.GetComponent<Rigidbody>() : rig;
+            rig = rig == null && other.transform.parent != null ? other.transform.parent.GetComponent<Rigidbody>() : rig;
             return rig;
         }
         return null;
@@ -35,20 +36,21 @@ public class NotifyBeast : MonoBehaviour {
     /// or left, not lostRig.
     /// </summary>
     public void LostOne(Rigidbody lostRig) {
-        contains.Remove(lostRig);
+        contains.RemoveAll(r => r == lostRig);
         if (contains.Count == 0)
             myBeast.GetNotified(lastRig, exitState);
     }
 
     void OnTriggerEnter(Collider other) {
         var rig = GetRigidbody(other);
-        // A repeated enter from a body already inside is ignored.
+        // A repeated enter from a body already inside is only listed.
         if (rig != null && !contains.Contains(rig)) {
             lastRig = rig;
             contains.Add(rig);
             myBeast.GetNotified(rig, enterState);
             SetAudio(true);
         }
+        else if (rig != null) contains.Add(rig);
     }
 
     void SetAudio(bool isPlaying) {

@@ -12,10 +12,11 @@ public class RotateRigidbody : MonoBehaviour {
     if(rig == null){
       rig = GetComponent<Rigidbody>();
     }
+    RunUpdate = RotateRig;
   }
 
   /// <summary>
-  /// The delegate is set only after a scene load, and Update calls it unguarded until then.
+  /// The delegate is set on Awake and again after each scene load.
   /// </summary>
   void OnEnable(){
 		UnityEngine.SceneManagement.SceneManager.sceneLoaded += OnLevelFinishedLoading;

@@ -327,6 +327,16 @@ public class AltarTests : GameTest
 	}
 
 	[Fact]
+	public void ASpotMarkedCollectedInTheSceneCountsAtStart()
+	{
+		Altar altar = Level.Altar<Altar>(1);
+		GooCollectionTrigger grave = Level.Grave(altar, Vector3.zero, 1);
+		grave.isCollected = true;
+		Frames(1);
+		Assert.True(altar.hasSpawned && grave.notifySphere.enabled);
+	}
+
+	[Fact]
 	public void CrystalSpotUncountsWhenLeftOnlyBeforeTheUnlock()
 	{
 		Kid kid = Level.Kid(Vector3.zero);
@@ -335,6 +345,12 @@ public class AltarTests : GameTest
 		Level.Crystal(altar, new Vector3(10, 0.5f, 0), 2);
 		Follower follower = Level.Follower<Follower>(new Vector3(10, 0.5f, 20));
 		Frames(2);
+		Assert.True(spot.isCollected);
+		BoxCollider passer = Make<BoxCollider>(Vector3.zero, "Passer");
+		passer.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		Frames(1);
+		passer.transform.position = Vector3.right * 5;
+		Frames(1);
 		Assert.True(spot.isCollected);
 		kid.transform.position = new Vector3(0, 0, -5);
 		Frames(2);

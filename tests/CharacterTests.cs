@@ -44,6 +44,7 @@ public class CharacterTests : GameTest
 		Assert.False(p.onGround);
 		Frames(90);
 		Assert.True(p.onGround);
+		Assert.True(shadow.localScale == shadow.GetComponent<DropShadow>().defaultScale);
 
 		p.cam.minimumY = 1;
 		Input.SetAxis("Horizontal", 1);
@@ -141,6 +142,16 @@ public class CharacterTests : GameTest
 	}
 
 	[Fact]
+	public void AFastFallingDuckKeepsItsSidewaysDrift()
+	{
+		Duck duck = Spawn<Duck>("DuckPrefab", Vector3.up * 30);
+		Frames(2);
+		duck.rig.velocity = new Vector3(0.5f, -20, 0);
+		Frames(2);
+		Assert.InRange(duck.rig.velocity.x, 0.4f, 0.5f);
+	}
+
+	[Fact]
 	public void OldFellaPicksUpPutsDownBobsAsHeWalksAndOnlyFailsOnSelect()
 	{
 		OldFella old = Spawn<OldFella>("OldFellaPrefab", Vector3.zero);
@@ -223,6 +234,7 @@ public class CharacterTests : GameTest
 			Make<Door>(new Vector3(-4, 1.5f, 0), "ReturnPoint");
 		});
 		Cabin house = Spawn<Cabin>("HousePrefab", new Vector3(5, 0, 0));
+		house.transform.rotation = Quaternion.Euler(0, 90, 0);
 		Transform door = house.transform.Find("Body/Door"), vortex = house.transform.Find("Body/Vortex");
 		Vector3 home = vortex.localPosition;
 		MeshRenderer swirl = vortex.GetComponentInChildren<MeshRenderer>();

@@ -63,13 +63,13 @@ public abstract class LevelTest : GameTest, IDisposable
 		return player;
 	}
 
-	/// <summary>A carryable creature: body, reach trigger, HELLO sign and its Collider child.</summary>
-	protected static T Creature<T>(Vector3 at) where T : Denizen
+	/// <summary>A carryable creature: body, reach trigger, HELLO sign (unless told not) and its Collider child.</summary>
+	protected static T Creature<T>(Vector3 at, bool hello = true) where T : Denizen
 	{
 		GameObject go = Build(typeof(T).Name, at, typeof(Rigidbody), typeof(Animator), typeof(SpriteRenderer));
 		go.GetComponent<Rigidbody>().isKinematic = true;
 		Trigger(go, 3);
-		Child(go, "HELLO", typeof(SpriteRenderer));
+		if (hello) Child(go, "HELLO", typeof(SpriteRenderer));
 		Child(go, "Collider", typeof(BoxCollider));
 		T creature = go.AddComponent<T>();
 		creature.thanksPrefab = Prefab("Thanks", typeof(SpriteRenderer), typeof(ThanksAndFarewell));
@@ -112,6 +112,7 @@ public class CreatureTests : LevelTest
 	{
 		Kid kid = SpawnKid(Vector3.zero);
 		Denizen d = Creature<Denizen>(new Vector3(5, 0.5f, 0));
+		Creature<Denizen>(new Vector3(5, 0.5f, 0), false);
 		Animator face = d.GetComponent<Animator>();
 		SpriteRenderer hello = d.transform.Find("HELLO").GetComponent<SpriteRenderer>();
 		kid.transform.position = new Vector3(4, 0, 0);
@@ -321,6 +322,9 @@ public class CreatureTests : LevelTest
 		Assert.Equal(Vector3.right * 5, beast.transform.Find("Iris").GetComponent<Wobble>().magnitude);
 		Assert.Equal(1f, fang.localPosition.y, 3);
 		Assert.NotEqual(0f, fang.localPosition.z);
+		meal.transform.position = new Vector3(6, 0.5f, 0);
+		Frames(2);
+		Assert.Equal(BeastState.sucking, beast.state);
 		meal.transform.position = Vector3.up * 0.5f;
 		Frames(2);
 		Assert.Equal(BeastState.eating, beast.state);

@@ -104,6 +104,8 @@ public class SceneTests : GameTest
 		Assert.Equal(Color.white, Fill(UnityEngine.Object.FindObjectOfType<StartButton>()).color);
 		Frames(60);
 		Assert.Equal(180f, menu.transform.eulerAngles.z, 1);
+		// The select sound started once, 45 degrees short, not again on each frame of the rest.
+		Assert.True(menu.selectAudio.time > 0.4f);
 		Assert.Equal(Color.yellow, Fill(UnityEngine.Object.FindObjectOfType<RestartButton>()).color);
 		Assert.Equal(1f, key.transform.localScale.x, 2);
 
@@ -277,18 +279,24 @@ public class SceneTests : GameTest
 		Assert.True(Application.quitRequested);
 	}
 
+	static Rigidbody Boat()
+	{
+		Rigidbody body = Make<Rigidbody>(Vector3.zero, "Boat");
+		body.useGravity = false;
+		RotateRigidbody turn = body.gameObject.AddComponent<RotateRigidbody>();
+		turn.rotateRate = 30;
+		turn.spinRate = 60;
+		return body;
+	}
+
 	[Fact]
-	public void RotateRigidbodyTurnsItsBodyOnceASceneHasLoaded()
+	public void RotateRigidbodyTurnsItsBodyOnceASceneHasLoadedOrWhenMadeLater()
 	{
 		Rigidbody body = null;
-		Load("harbour", () =>
-		{
-			body = Make<Rigidbody>(Vector3.zero, "Boat");
-			body.useGravity = false;
-			RotateRigidbody turn = body.gameObject.AddComponent<RotateRigidbody>();
-			turn.rotateRate = 30;
-			turn.spinRate = 60;
-		});
+		Load("harbour", () => body = Boat());
+		Frames(30);
+		Assert.Equal(45f, body.transform.eulerAngles.y, 1);
+		body = Boat();
 		Frames(30);
 		Assert.Equal(45f, body.transform.eulerAngles.y, 1);
 	}
