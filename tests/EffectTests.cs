@@ -25,6 +25,16 @@ public class EffectTests : GameTest
 		return e;
 	}
 
+	/// <summary>Scale x approaches 2 at speed 2 and completes there.</summary>
+	static Effect ScaleXToTwo(MBehaviour mb)
+	{
+		Effect e = EffectManager.AddEffect(mb.transform, "MBehaviour", "scaleX");
+		e.targetIsRelative = false;
+		e.motion.DefineAsApproachMotion(2, 2);
+		e.complete.DefineAsValueTarget(TargetCondition.equal);
+		return e;
+	}
+
 	[Fact]
 	public void FadesANestedMemberByDottedPath()
 	{
@@ -202,10 +212,7 @@ public class EffectTests : GameTest
 	public void AnImitatorFollowsItsSource()
 	{
 		MBehaviour mb = Make<MBehaviour>(Vector3.zero);
-		Effect src = EffectManager.AddEffect(mb.transform, "MBehaviour", "scaleX");
-		src.targetIsRelative = false;
-		src.motion.DefineAsApproachMotion(2, 2);
-		src.complete.DefineAsValueTarget(TargetCondition.equal);
+		Effect src = ScaleXToTwo(mb);
 		Effect imitator = EffectManager.AddImitator(src, "scaleZ");
 		Frames(16);
 		Same(new Vector3(1.5f, 1, 1.5f), mb.transform.localScale);
@@ -227,10 +234,7 @@ public class EffectTests : GameTest
 	public void ACopyRunsOnItsOwnData()
 	{
 		MBehaviour mb = Make<MBehaviour>(Vector3.zero);
-		Effect src = EffectManager.AddEffect(mb.transform, "MBehaviour", "scaleX");
-		src.targetIsRelative = false;
-		src.motion.DefineAsApproachMotion(2, 2);
-		src.complete.DefineAsValueTarget(TargetCondition.equal);
+		Effect src = ScaleXToTwo(mb);
 		Effect copy = EffectManager.AddCopy(src, "scaleY");
 		copy.motion.DefineAsApproachMotion(3);
 		Frames(32);
