@@ -199,7 +199,7 @@ public class CharacterSelect : MonoBehaviour
         // state.
         if (beingReplaced.GetType() != replacementPrefab.GetType())
         {
-            Player result = Instantiate(replacementPrefab) as Player;
+            Player result = Instantiate(replacementPrefab);
             result.transform.position = beingReplaced.transform.position;
             // The new player inherits state before the old one is destroyed, so the old one must
             // still exist here.
@@ -252,7 +252,7 @@ public class CharacterSelect : MonoBehaviour
         // characters.
         for(int i = _spheres.Count; i < unlockedPlayers.Count; i++)
         {
-            SelectSphere sphere = Instantiate(spherePrefabs[i]) as SelectSphere;
+            SelectSphere sphere = Instantiate(spherePrefabs[i]);
             sphere.transform.parent = transform;
             sphere.transform.localPosition = Vector3.zero;
             _spheres.Add(sphere);

@@ -115,7 +115,7 @@ public class Kid : Player
             // Input direction is flipped to match the ring's turning direction.
             int delta = -(int)Mathf.Sign(Input.GetAxis("SelectCharacter"));
             CycleCharacter(delta);
-            cycleAudio.PlaySoundSequentially((int)delta, 0.5f);
+            cycleAudio.PlaySoundSequentially(delta, 0.5f);
         }
         else if(CharacterSelect.isChoosing && Input.GetButtonDown("Special"))
         {

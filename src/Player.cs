@@ -440,8 +440,8 @@ public class Player : MBehaviour
             // Averages over every balance point, including ones that found no ground, so a
             // half-supported body gets a shorter, tilted normal. An empty balancePoints array
             // divides by zero and yields NaN vectors, which the zero check below does not catch.
-            groundNormal /= (float)balancePoints.Length;
-            slip /= (float)balancePoints.Length;
+            groundNormal /= balancePoints.Length;
+            slip /= balancePoints.Length;
             // Falls back to straight up when the summed normals cancel or none were hit, so
             // ProjectOnPlane and AlignWithGround never get a zero normal.
             if (groundNormal == Vector3.zero) { groundNormal = Vector3.up; }

@@ -18,10 +18,10 @@ public class PlayerSpawner : MonoBehaviour {
 
     public void Spawn() {
         // The camera is built first, and its target is set only after the player exists.
-        var c = (PlayerCamera)Instantiate(cameraPrefab);
+        var c = Instantiate(cameraPrefab);
         c.offset = cameraOffset;
         c.transform.rotation = Quaternion.Euler(cameraEuler);
-        var p = (Player)Instantiate(playerPrefab);
+        var p = Instantiate(playerPrefab);
         p.transform.position = transform.position;
         c.target = p.transform;
     }

@@ -43,7 +43,7 @@ public class Rollie : Player{
     rings = new HoverRing[quantity];
     HoverRing ring;
     for(int i=0; i<quantity; i++){
-      ring = (HoverRing)Instantiate(ringPrefab);
+      ring = Instantiate(ringPrefab);
       rings[i] = ring;
     }
   }

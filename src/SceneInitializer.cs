@@ -149,7 +149,7 @@ public class SceneInitializer : MonoBehaviour {
     if( (Slot.current.paintingsCollected & paintingEnum) == paintingEnum
      && (Slot.current.paintingsPlaced & paintingEnum) != paintingEnum){
 
-      GameObject go = (GameObject)Instantiate(Resources.Load<GameObject>(prefabPath));
+      GameObject go = Instantiate(Resources.Load<GameObject>(prefabPath));
       Painting painting = go.GetComponent<Painting>();
       painting.notifyUnlock = false; painting.transform.position = player.transform.position + Vector3.left*12;
       painting.StartFollow(player.transform, true); 

@@ -27,7 +27,7 @@ public class TeleportSpecial : Teleporter {
     public override void ArrivedAt() {
         base.ArrivedAt();
         if (specialObject != null) {
-            var o = (GameObject)GameObject.Instantiate(specialObject);
+            var o = GameObject.Instantiate(specialObject);
             o.transform.position = transform.position + specialOffset;
             // The spawned object faces opposite to specialLookDir.
             o.transform.forward = -specialLookDir;
