@@ -30,7 +30,6 @@ public class EndFade : CanvasFade {
 	/// Entering clear or solid records the time that starts that state's wait.
 	/// </summary>
 	protected override void SetState(FadeState setAs) {
-		FadeState lastState = fState;
 		fState = setAs;
 
 		switch(fState) {

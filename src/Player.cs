@@ -90,8 +90,7 @@ public class Player : MBehaviour
     }
     public static Player GetPlayer()
     {
-        Player p = GameObject.FindObjectOfType<Player>();
-        return p;
+        return GameObject.FindObjectOfType<Player>();
     }
 
     private void Start()

@@ -41,10 +41,8 @@ public class Rollie : Player{
   /// </summary>
   void InitRings(int quantity){
     rings = new HoverRing[quantity];
-    HoverRing ring;
     for(int i=0; i<quantity; i++){
-      ring = Instantiate(ringPrefab);
-      rings[i] = ring;
+      rings[i] = Instantiate(ringPrefab);
     }
   }
 

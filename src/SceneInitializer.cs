@@ -22,9 +22,7 @@ public class SceneInitializer : MonoBehaviour {
 	}
 
 	public static void DestroyOnLoad(GameObject go){
-		GameObject d = GetDestroyer();
-		
-		go.transform.parent = d.transform;
+		go.transform.parent = GetDestroyer().transform;
 	}
 
 	/// <summary>
