@@ -81,14 +81,14 @@ public class Cabin : Player {
     }
 
     void CloseDoor() {
-        var opener = EffectManager.AddEffect(door, "MBehaviour", "localEulerY");
-        opener.removeOnComplete = true;
-        opener.targetIsRelative = false;
-        opener.setValueAbsolutely = true;
+        var closer = EffectManager.AddEffect(door, "MBehaviour", "localEulerY");
+        closer.removeOnComplete = true;
+        closer.targetIsRelative = false;
+        closer.setValueAbsolutely = true;
         // The door shuts to 0 in 0.1 s. A sine wobble on Z follows.
-        opener.motion.DefineAsApproachMotion_Timed(0, 0.1f);
-        opener.complete.DefineAsTimeLimit();
-        var rotateZ = EffectManager.AddEffect(door, "MBehaviour", "eulerZ", opener);
+        closer.motion.DefineAsApproachMotion_Timed(0, 0.1f);
+        closer.complete.DefineAsTimeLimit();
+        var rotateZ = EffectManager.AddEffect(door, "MBehaviour", "eulerZ", closer);
         rotateZ.removeOnComplete = true;
         rotateZ.motion.DefineAsSinMotion_Timed(15, 0.2f, 4);
         rotateZ.complete.DefineAsTimeLimit();
@@ -138,15 +138,15 @@ public class Cabin : Player {
             // 0.6.
             Land(other.contacts[0].normal, Mathf.Clamp01(other.relativeVelocity.magnitude * 0.1f));
             // Any vertical speed of 1 or more gives the full squash.
-            var sign = Mathf.Clamp(Mathf.Abs(other.relativeVelocity.y), 0, 1);
-            var noX = EffectManager.AddEffect(transform, "Cabin", "scaleY");
-            noX.removeOnComplete = true;
-            // Y squashes by 0.1 × sign, while X and Z bulge by the same amount.
-            noX.motion.DefineAsSinMotion_Timed(-0.1f * sign, 0.2f, 1);
-            noX.complete.DefineAsTimeLimit();
-            var noY = EffectManager.AddCopy(noX, "scaleX", false);
-            noY.motion.valueData.magnitude = -noY.motion.valueData.magnitude;
-            var noZ = EffectManager.AddImitator(noY, "scaleZ");
+            var landIntensity = Mathf.Clamp(Mathf.Abs(other.relativeVelocity.y), 0, 1);
+            var squash = EffectManager.AddEffect(transform, "Cabin", "scaleY");
+            squash.removeOnComplete = true;
+            // Y squashes by 0.1 × landIntensity, while X and Z bulge by the same amount.
+            squash.motion.DefineAsSinMotion_Timed(-0.1f * landIntensity, 0.2f, 1);
+            squash.complete.DefineAsTimeLimit();
+            var bulge = EffectManager.AddCopy(squash, "scaleX", false);
+            bulge.motion.valueData.magnitude = -bulge.motion.valueData.magnitude;
+            EffectManager.AddImitator(bulge, "scaleZ");
         }
     }
 
