@@ -62,8 +62,8 @@ public class CharacterSelect : MonoBehaviour
             LoadIfUnlocked(Unlocks.lantern, ResourcePaths.lanternPrefab);
             LoadIfUnlocked(Unlocks.house, ResourcePaths.housePrefab);
 
-            GameObject oldmanger = Resources.Load<GameObject>(ResourcePaths.oldFellaPrefab);
-            oldmanPrefab = oldmanger.GetComponent<Player>();
+            GameObject oldman = Resources.Load<GameObject>(ResourcePaths.oldFellaPrefab);
+            oldmanPrefab = oldman.GetComponent<Player>();
 
             hasLoaded = true;
         }
@@ -214,9 +214,9 @@ public class CharacterSelect : MonoBehaviour
         int currentIndex = GetCurrentIndex(current);
         // Slot i sits at i/Count of a turn, so the ring turns the opposite way plus 180 degrees to
         // face it; e.g. 4 players, index 1 gives 270 + 180 degrees.
-        float ease = (1f - Mathf.Clamp01(((float)currentIndex) / unlockedPlayers.Count)) * 360f;
+        float angle = (1f - Mathf.Clamp01(((float)currentIndex) / unlockedPlayers.Count)) * 360f;
         
-        return Quaternion.Euler(0f, ease + 180f, 0f);
+        return Quaternion.Euler(0f, angle + 180f, 0f);
     }
 
     public static void Close()
