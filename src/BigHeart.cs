@@ -10,9 +10,9 @@ public class BigHeart : Pickup
         // Starts at zero scale and grows in through the scale effect over a second.
         transform.localScale = Vector3.zero;
 
-        Effect a = EffectManager.AddEffect(transform, "BigHeart", "scale");
-        a.motion.DefineAsApproachMotion_Timed(1f, .35f);
-        a.complete.DefineAsTimeLimit();
+        Effect grow = EffectManager.AddEffect(transform, "BigHeart", "scale");
+        grow.motion.DefineAsApproachMotion_Timed(1f, .35f);
+        grow.complete.DefineAsTimeLimit();
     }
 
     public override void PutDown(Vector3 direction)
