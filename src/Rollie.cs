@@ -357,10 +357,10 @@ public class Rollie : Player{
 
   void ApplyAirDrag(){
     // Drag acts against the horizontal velocity only, with a size proportional to the full speed.
-    Vector3 forward = -Vector3.ProjectOnPlane(rig.velocity, Vector3.up).normalized;
+    Vector3 dragDir = -Vector3.ProjectOnPlane(rig.velocity, Vector3.up).normalized;
     float force = rig.velocity.magnitude * airDrag * Time.deltaTime;
 
-    rig.AddForce(force*forward, ForceMode.Acceleration);
+    rig.AddForce(force*dragDir, ForceMode.Acceleration);
 
     if(!usingSpecial){
       // Extra downward pull in the air while not hovering, to make falling feel heavier.
