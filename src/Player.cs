@@ -162,9 +162,9 @@ public class Player : MBehaviour
         cEyes.StartFeelingSleepy(this);
         return cEyes;
     }
-    public CanvasEyes StopFeelingSleepy(bool setPlayerTranstion = true)
+    public CanvasEyes StopFeelingSleepy(bool setPlayerTransition = true)
     {
-        cEyes.StopFeelingSleepy(setPlayerTranstion);
+        cEyes.StopFeelingSleepy(setPlayerTransition);
         return cEyes;
     }
     public void DreamFadeIn(bool transfer, string roomName = "", string doorName = "", bool setPlayerTransition = true)
