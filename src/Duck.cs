@@ -68,9 +68,9 @@ public class Duck : Player
 
     void ApplyAirDrag()
     {
-        Vector3 maxDrag = -Vector3.ProjectOnPlane(rig.velocity, Vector3.up).normalized;
+        Vector3 dragDir = -Vector3.ProjectOnPlane(rig.velocity, Vector3.up).normalized;
         float magnitude = Vector3.ProjectOnPlane(rig.velocity, Vector3.up).magnitude * airDrag * Time.deltaTime;
-        rig.AddForce(magnitude * maxDrag, ForceMode.VelocityChange);
+        rig.AddForce(magnitude * dragDir, ForceMode.VelocityChange);
     }
 
     internal override void HandleCollision(Collision other)

@@ -66,7 +66,7 @@ public class Player : MBehaviour
     private CanvasEyes cEyes;
     private CanvasFade cFade;
     private bool wasNoGround = false;
-    private float safety = 0f;
+    private float groundReturnTime = 0f;
     private float steepestDot = 1f;
 
     public Transform body;
@@ -452,13 +452,13 @@ public class Player : MBehaviour
             // out brief touches.
             if (wasNoGround && gotGround)
             {
-                safety = Time.time;
+                groundReturnTime = Time.time;
                 wasNoGround = false;
             }
             wasNoGround = !gotGround;
             if (!onGround && gotGround)
             {
-                onGround = Time.time - safety > 0.5f;
+                onGround = Time.time - groundReturnTime > 0.5f;
             }
             // Losing ground on any frame clears onGround at once, while regaining it waits for the
             // delay above.
@@ -472,8 +472,8 @@ public class Player : MBehaviour
         {
 
             // correct velocity to slope normal
-            bool isInterpolating = Vector3.Dot(groundNormal, Vector3.up) > 0.2f;
-            if (isInterpolating && correctToNormal)
+            bool isWalkableSlope = Vector3.Dot(groundNormal, Vector3.up) > 0.2f;
+            if (isWalkableSlope && correctToNormal)
             {
                 rig.velocity = Vector3.ProjectOnPlane(rig.velocity, groundNormal);
             }
