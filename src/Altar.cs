@@ -42,7 +42,7 @@ public class Altar : MonoBehaviour
 	{
         if (collectionAudio != null){ collectionAudio.PlaySound("Altar_unlock"); }
         hasSpawned = true;
-		GameObject pickup = (GameObject) Instantiate(unlockPrefab);
+		GameObject pickup = Instantiate(unlockPrefab);
 		pickup.transform.position = unlockPosition.position;
 	}
 

@@ -89,7 +89,7 @@ public class HellCollectionTrigger : CollectionTrigger
     {
         state = PrismState.closed;
         glow.SetActive(true);
-        GameObject node = (GameObject)Instantiate(ringPrefab);
+        GameObject node = Instantiate(ringPrefab);
         node.transform.position = transform.position + (Vector3.up * 2.5f);
         // The BoxCollider is enabled only once the prism is closed.
         GetComponent<BoxCollider>().enabled = true;

@@ -105,7 +105,7 @@ public class Wife : Denizen
 
     GameObject SpawnObject (GameObject prefab)
     {
-        GameObject myObj = (GameObject)Instantiate(prefab);
+        GameObject myObj = Instantiate(prefab);
         myObj.transform.position = spawnPos.position;
         return myObj;
     }
@@ -117,7 +117,7 @@ public class Wife : Denizen
             // Each greeting tick makes two small hearts, one at the spawn point and one 2.5 units
             // above the player.
             SpawnObject(lilHeartPrefab);
-            GameObject heart = (GameObject)Instantiate(lilHeartPrefab);
+            GameObject heart = Instantiate(lilHeartPrefab);
             heart.transform.position = hubby.transform.position + (Vector3.up * 2.5f);
             delayStart = Time.time;
         }
