@@ -19,8 +19,8 @@ public class GooCollectionTrigger : CollectionTrigger
 
     void OnTriggerStay(Collider other)
     {
-        // collecting == 0 is CollectState.none; only an idle, empty spot can take a skeleton.
-        if (collecting == 0 && isCollected == false)
+        // Only an idle, empty spot can take a skeleton.
+        if (collecting == CollectState.none && isCollected == false)
         {
             Skeleton skelly = other.GetComponent<Skeleton>();
             if (skelly != null && skelly.isDuck == collectDuck && skelly.isValid == true)

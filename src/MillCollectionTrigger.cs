@@ -45,7 +45,7 @@ public class MillCollectionTrigger : CollectionTrigger
 
     void OnTriggerStay(Collider other)
     {
-        if (collecting == 0 && isCollected == false)
+        if (collecting == CollectState.none && isCollected == false)
         {
             Transform parent = other.transform.parent;
             // Only a solid collider whose parent holds a valid Torch counts; trigger colliders are
