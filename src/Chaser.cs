@@ -75,7 +75,7 @@ public class Chaser : Follower {
 		if(dead) {
 			return;
 		}
-		AudioSource deathS = AudioPlayer.CreateStandaloneSource(deathClip, transform.position, 0.65f, 1.5f, false, true);
+		AudioPlayer.CreateStandaloneSource(deathClip, transform.position, 0.65f, 1.5f, false, true);
 		SetEffects(false);
 		dead = true;
 		// Calls the base directly to skip this class's shutdown sound and stop-command check.
