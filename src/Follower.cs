@@ -148,11 +148,11 @@ public class Follower : Interactable
     {
         // Heads for a point maintainDistance short of the target, e.g. target 10 units away with
         // distance 1 lerps toward 9 units along the line.
-        Vector3 pr = (_fTransform.position - transform.position);
-        currentDist = pr.magnitude;
-        pr = pr.normalized;
+        Vector3 dir = (_fTransform.position - transform.position);
+        currentDist = dir.magnitude;
+        dir = dir.normalized;
         transform.position = Vector3.Lerp(transform.position,
-                                          _fTransform.position - (pr * maintainDistance),
+                                          _fTransform.position - (dir * maintainDistance),
                                           moveSpeed * Time.deltaTime);
     }
 
