@@ -1,7 +1,7 @@
 using UnityEngine;
 
 public class Chomp : MonoBehaviour {
-	internal UnityEngine.Vector3 defaultPos;
+	internal Vector3 defaultPos;
 	public Vector3 openDistance = Vector3.up;
 	internal float openRate = 5f;
 	internal float closeRate = 10f;
@@ -99,7 +99,7 @@ public class Chomp : MonoBehaviour {
 	internal virtual void PlayChompAudio(){
 		// The closing threshold is 20% of the opening height; e.g. openDistance.y = 1 gives
 		// defaultPos.y + 0.2.
-		float checkY = defaultPos.y + openDistance.y*0.2f;;
+		float checkY = defaultPos.y + openDistance.y*0.2f;
 
 		// wasClosed needs the jaw to rise back above the threshold before the next sound, so one
 		// bite plays once.
