@@ -85,17 +85,17 @@ public class Grass : MonoBehaviour {
   void Twist(){
 		// With wiggleTime 0.8 and twistDuration 0.25, the bend lasts 0.25 × 0.1 = 0.025 of the
 		// waiter's time scale.
-		float angleProcess = _waiter.completedOf(twistDuration * (nonWiggleTime/2));
-		float wigglePrecess = _waiter.completedOf(wiggleTime);
+		float angleProgress = _waiter.completedOf(twistDuration * (nonWiggleTime/2));
+		float wiggleProgress = _waiter.completedOf(wiggleTime);
 
 		//bend towards twist angle
-    if(angleProcess < 1f){
+    if(angleProgress < 1f){
       // Sin over half a wave rises from 0 to 1, easing the bend up to the full twist.
-      transform.localRotation = Quaternion.Euler(startEuler + Mathf.Sin(angleProcess * Radians(0.5f)) * twist);
+      transform.localRotation = Quaternion.Euler(startEuler + Mathf.Sin(angleProgress * Radians(0.5f)) * twist);
 		//wiggle along twist angle
-			} else if(wigglePrecess < 1f){
+			} else if(wiggleProgress < 1f){
 				// Sin over `wiggles` half-waves around the twisted pose gives the flutter.
-				transform.localRotation = Quaternion.Euler(startEuler + twist + Mathf.Sin(wigglePrecess * Radians(wiggles)) * wiggle);
+				transform.localRotation = Quaternion.Euler(startEuler + twist + Mathf.Sin(wiggleProgress * Radians(wiggles)) * wiggle);
       //return to location
 			} else {
         // Sin over a full half-wave of total completion brings the rotation back to the rest angle
