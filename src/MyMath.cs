@@ -75,13 +75,13 @@ public static class MyMath
 		// We make a rotation facing the vector, and using the given up direction,
 		// we store it in a Quaternion and turn it rightaway into Euler angles.
 		Quaternion look = Quaternion.LookRotation(direction, upAxis);
-		Vector3 temp = look.eulerAngles;
+		Vector3 angles = look.eulerAngles;
 		// We then round the angles to the nearest snap
-		temp.x = Mathf.Round(temp.x / snap) * snap;
-		temp.y = Mathf.Round(temp.y / snap) * snap;
-		temp.z = Mathf.Round(temp.z / snap) * snap;
+		angles.x = Mathf.Round(angles.x / snap) * snap;
+		angles.y = Mathf.Round(angles.y / snap) * snap;
+		angles.z = Mathf.Round(angles.z / snap) * snap;
 		// We turn the Euler angle to Quaternion again
-		look = Quaternion.Euler(temp.x, temp.y, temp.z);
+		look = Quaternion.Euler(angles.x, angles.y, angles.z);
 		// We then return the Quaternion turned back into a Vector3 and keep the original magnitude
 		return look * Vector3.forward * magnitude;
 	}
@@ -90,13 +90,13 @@ public static class MyMath
 	//
 	public static Quaternion RandomRotationAroundAxis(Vector3 axis, float angleIncrement)
 	{
-		// The clamp keeps inc between 1 and 360. With 90 the result is one of 0, 90, 180 or 270
+		// The clamp keeps stepCount between 1 and 360. With 90 the result is one of 0, 90, 180 or 270
 		// degrees, and 360 itself is never chosen.
 		angleIncrement = Mathf.Clamp(angleIncrement, 1f, 360f);
-		float inc = 360f / angleIncrement;
+		float stepCount = 360f / angleIncrement;
 		// convert random value to that axis value
-		float random = Mathf.Floor(Random.Range(0f, inc)) * angleIncrement;
-		return Quaternion.AngleAxis(random, axis);
+		float angle = Mathf.Floor(Random.Range(0f, stepCount)) * angleIncrement;
+		return Quaternion.AngleAxis(angle, axis);
 	}
 
 	public delegate float AdjustValue(float value);
