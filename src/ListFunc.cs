@@ -11,8 +11,8 @@ public static class ListFunc
 	{
 		for (int i = array.Count - 1; i >= shift; i--)
 		{
-			int newPosition = i - shift;
-			array[i] = array[newPosition];
+			int sourceIndex = i - shift;
+			array[i] = array[sourceIndex];
 		}
 		return array;
 	}
@@ -23,8 +23,8 @@ public static class ListFunc
 		// moves.
 		for (int i = 0; i < array.Count - shift; i++)
 		{
-			int newPosition = i + shift;
-			array[i] = array[newPosition];
+			int sourceIndex = i + shift;
+			array[i] = array[sourceIndex];
 		}
 		return array;
 	}
@@ -38,11 +38,11 @@ public static class ListFunc
 		return original;
 	}
 
-	public static void FillList<T>(List<T> list, T withThing, int size)
+	public static void FillList<T>(List<T> list, T value, int size)
 	{
 		for (int i = 0; i < size; i++)
 		{
-			list.Add(withThing);
+			list.Add(value);
 		}
 	}
 
@@ -51,9 +51,9 @@ public static class ListFunc
 	/// </summary>
 	public static bool NullFull<T>(List<T> list)
 	{
-		foreach(T thing in list)
+		foreach(T item in list)
 		{
-			if (thing != null)
+			if (item != null)
 				return false;
 		}
 		return true;
