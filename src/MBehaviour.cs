@@ -51,12 +51,12 @@ public class MBehaviour : MonoBehaviour
 	/// tag.
 	/// </summary>
 	public List<Transform> GetChildrenWithTag(string tag, Transform ofTransform) {
-		Transform GO;
+		Transform child;
 		List<Transform> children = new List<Transform>();
 		for (int i = 0; i < ofTransform.childCount; i++) {
-			GO = ofTransform.GetChild(i);
-			if (GO.tag == tag)
-				children.Add(GO);
+			child = ofTransform.GetChild(i);
+			if (child.tag == tag)
+				children.Add(child);
 		}
 		return children;
 	}
