@@ -37,14 +37,14 @@ public class AudioTrigger : MonoBehaviour
     /// <summary>
     /// Check if the triggering object is allowed
     /// </summary>
-    bool ObjectAllowed(GameObject gameObject)
+    bool ObjectAllowed(GameObject go)
     {
         if (onlySelectLayers == true)
         {
-            string name = LayerMask.LayerToName(gameObject.layer);
+            string layerName = LayerMask.LayerToName(go.layer);
             // Compares layer names, so entries in layers must match the project's layer names
             // exactly.
-            return layers.Contains(name);
+            return layers.Contains(layerName);
         }
         return true;
     }
