@@ -121,7 +121,6 @@ public class Effect : MBehaviour {
 	
 	void GetPropAndFieldInfo(){
 		
-		object o = component;
 		object io = component;
 		System.Type t = component.GetType();
 		
@@ -139,7 +138,7 @@ public class Effect : MBehaviour {
 			
 			nestedValue = nestedValues[i];
 			
-			o = valueObj = io;
+			valueObj = io;
 			t = io.GetType();
 			_propInfo= t.GetProperty(nestedValue);
 			_fieldInfo = t.GetField(nestedValue);
