@@ -121,7 +121,7 @@ public class Effect : MBehaviour {
 	
 	void GetPropAndFieldInfo(){
 		
-		object io = component;
+		object current = component;
 		System.Type t = component.GetType();
 		
 		PropertyInfo _propInfo = null;
@@ -138,19 +138,19 @@ public class Effect : MBehaviour {
 			
 			nestedValue = nestedValues[i];
 			
-			valueObj = io;
-			t = io.GetType();
+			valueObj = current;
+			t = current.GetType();
 			_propInfo= t.GetProperty(nestedValue);
 			_fieldInfo = t.GetField(nestedValue);
 			
-			// A property wins over a field of the same name; an unknown segment keeps io unchanged
+			// A property wins over a field of the same name; an unknown segment keeps current unchanged
 			// and the walk continues on it.
 			if(_propInfo != null){
-				io = _propInfo.GetValue(io, null);
+				current = _propInfo.GetValue(current, null);
 				wasLFI = false;
 			}
 			else if(_fieldInfo != null){
-				io = _fieldInfo.GetValue(io);
+				current = _fieldInfo.GetValue(current);
 				wasLFI = true;
 			}
 		}
