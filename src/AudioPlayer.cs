@@ -251,7 +251,7 @@ public class AudioPlayer : MonoBehaviour
         for (int i = timeDelayedSounds.Count - 1; i >= 0; i--)
         {
             DelayedSound dSound = timeDelayedSounds[i];
-            if (dSound.TimeDelayCompete() == true)
+            if (dSound.TimeDelayComplete() == true)
             {
                 PlaySound(dSound.clip, dSound.volume);
                 audioSrc.loop = dSound.looping;
@@ -326,7 +326,7 @@ public class DelayedSound
         _delayStart = Time.time;
     }
 
-    public bool TimeDelayCompete()
+    public bool TimeDelayComplete()
     {
         // Counted from the call to SetTimeDelay, using Time.time in seconds.
         return Time.time - _delayStart >= _timeDelay;
