@@ -236,11 +236,11 @@ public class Layer : MonoBehaviour
     {
         int currDepth = depth;
         int addAmount = (int)MyMath.negOrPos(newDepth - currDepth);
-        for (int tz = 0; tz < tiles.Count; tz++)
+        for (int tx = 0; tx < tiles.Count; tx++)
         {
-            List<MapObject> row = tiles[tz];
+            List<MapObject> column = tiles[tx];
             // Depth is read per column because columns may differ in length.
-            currDepth = row.Count;
+            currDepth = column.Count;
             addAmount = (int)MyMath.negOrPos(newDepth - currDepth);
 
             ResizeDepthDelegate depthDel = AddDepth;
@@ -254,7 +254,7 @@ public class Layer : MonoBehaviour
 
             for (int tzr = currDepth; tzr != newDepth; tzr += addAmount)
             {
-                depthDel(tzr - 1, row);
+                depthDel(tzr - 1, column);
             }
         }
     }
