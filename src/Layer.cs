@@ -342,7 +342,7 @@ public class Layer : MonoBehaviour
                 t.transform.parent = this.transform;
                 // Puts the object at the center of its cell, half a tile size past the cell
                 // corner.
-                t.transform.position = ((float)tileX * options.tileSize_x) + ((float)tileZ * options.tileSize_z) + options.tileSize * 0.5f;
+                t.transform.position = (tileX * options.tileSize_x) + (tileZ * options.tileSize_z) + options.tileSize * 0.5f;
                 // Zeroes the local Y so the object sits on the layer plane.
                 t.transform.localPosition = MyMath.multiplyVectors(t.transform.localPosition, MyMath.v101);
             }
@@ -394,7 +394,7 @@ public class Layer : MonoBehaviour
     }
     public T InstantiateAndAddPrefab<T>(T prefab, Vector3 position, Quaternion rotation) where T : MapObject
     {
-        T add = Instantiate(prefab) as T;
+        T add = Instantiate(prefab);
         add.transform.rotation = rotation;
         AddObject(position, add);
         return add;
@@ -430,7 +430,7 @@ public class Layer : MonoBehaviour
         // searches.
         TileCoords oldCoords = GetTileCoords(t);
         RemoveObject(t, false, true);
-        Tile add = (Tile)Instantiate(newTile);
+        Tile add = Instantiate(newTile);
         add.SetTerrainType(t.terrainType);
         add.meshSet = meshSet;
         add.tileType = tileType;

@@ -308,7 +308,7 @@ public class Map : MonoBehaviour
 	public Plane GetActivePlane ()
 	{
 	    GetOptions(false);
-	    return new Plane(Vector3.up, Vector3.up * (float)activeLayer.index * options.tileSize.y);
+	    return new Plane(Vector3.up, Vector3.up * activeLayer.index * options.tileSize.y);
 	}
 
 	public Layer AddLayer ()
@@ -321,7 +321,7 @@ public class Map : MonoBehaviour
 	    lGo.name = "Layer " + GEN.ZeroPrefixedNumber(4, layer.index.ToString());
 	    lGo.transform.parent = transform;
 	    // Layers are stacked by tileSize.y, here as in InsertLayer and RefreshLayerIndexes.
-	    lGo.transform.localPosition = Vector3.zero + Vector3.up * (float)layer.index * options.tileSize.y;
+	    lGo.transform.localPosition = Vector3.zero + Vector3.up * layer.index * options.tileSize.y;
 
 	    return layer;
 	}
@@ -336,7 +336,7 @@ public class Map : MonoBehaviour
 	    layer.index = index;
 	    lGo.name = "Layer " + GEN.ZeroPrefixedNumber(4, layer.index.ToString());
 	    lGo.transform.parent = transform;
-	    lGo.transform.localPosition = Vector3.zero + Vector3.up * (float)layer.index * options.tileSize.y;
+	    lGo.transform.localPosition = Vector3.zero + Vector3.up * layer.index * options.tileSize.y;
 	}
 
 	void ReplaceLayer (int index = 0)
@@ -352,7 +352,7 @@ public class Map : MonoBehaviour
 	        Layer layer = layers[i];
 	        layer.index = i;
 	        layer.gameObject.name = "Layer " + GEN.ZeroPrefixedNumber(4, layer.index.ToString());
-	        layer.transform.localPosition = Vector3.zero + Vector3.up * (float)layer.index * options.tileSize.y;
+	        layer.transform.localPosition = Vector3.zero + Vector3.up * layer.index * options.tileSize.y;
 	    }
 	}
 
