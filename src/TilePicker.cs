@@ -135,14 +135,14 @@ public class TilePicker
 		// An empty cell is never a floater.
 		if (layer.GetTile(tileX, tileZ) == null) return false;
 
-		int i = CountNeighbours(tileX, tileZ, layer, TerrainType.none);
+		int neighbourCount = CountNeighbours(tileX, tileZ, layer, TerrainType.none);
 
 		// A tile with 0 or 1 filled sides has no support. With exactly 2, it is a floater only
 		// when they are opposite sides (left and right, or top and bottom), which leaves a
 		// straight strip.
-		if (i < 2)
+		if (neighbourCount < 2)
 			return true;
-		if (i == 2)
+		if (neighbourCount == 2)
 		{
 			MatchType mt = ScanNeighbours(MatchType.None, tileX, tileZ, layer);
 			if (TypeContains(mt, MatchType.Left | MatchType.Right) || TypeContains(mt, MatchType.Top | MatchType.Bottom))
@@ -158,9 +158,9 @@ public class TilePicker
 	public static int CountNeighbours(int tileX, int tileZ, Layer layer, TerrainType terrainType = TerrainType.none)
 	{
 		GetOptions();
-		int i = CountHorizontal(tileX, tileZ, layer, terrainType);
-		i += CountDepth(tileX, tileZ, layer, terrainType);
-		return i;
+		int count = CountHorizontal(tileX, tileZ, layer, terrainType);
+		count += CountDepth(tileX, tileZ, layer, terrainType);
+		return count;
 	}
 
 	/// <summary>
@@ -168,15 +168,15 @@ public class TilePicker
 	/// </summary>
 	public static int CountSurroundings(int tileX, int tileZ, Layer layer, TerrainType terrainType = TerrainType.none)
 	{
-		int i = CountNeighbours(tileX, tileZ, layer, terrainType);
-		i += CountHorizontal(tileX, tileZ - 1, layer, terrainType);
-		i += CountHorizontal(tileX, tileZ + 1, layer, terrainType);
-		return i;
+		int count = CountNeighbours(tileX, tileZ, layer, terrainType);
+		count += CountHorizontal(tileX, tileZ - 1, layer, terrainType);
+		count += CountHorizontal(tileX, tileZ + 1, layer, terrainType);
+		return count;
 	}
 
 	static int CountHorizontal(int tileX, int tileZ, Layer layer, TerrainType terrainType = TerrainType.none)
 	{
-		int i = 0;
+		int count = 0;
 		Tile tile;
 		for (int x = tileX - 1;  x <= tileX + 1;  x+=2)
 		{
@@ -186,14 +186,14 @@ public class TilePicker
 			if (options.TileAllowed(x, tileZ) && tile == null)
 				continue;
 			if (terrainType == TerrainType.none || (tile != null && tile.terrainType == terrainType))
-				i++;
+				count++;
 		}
-		return i;
+		return count;
 	}
 	
 	static int CountDepth(int tileX, int tileZ, Layer layer, TerrainType terrainType = TerrainType.none)
 	{
-		int i = 0;
+		int count = 0;
 		Tile tile;
 		for (int z = tileZ - 1; z <= tileZ + 1; z+=2)
 		{
@@ -201,9 +201,9 @@ public class TilePicker
 			if (options.TileAllowed(tileX, z) && tile == null)
 				continue;
 			if (terrainType == TerrainType.none || (tile != null && tile.terrainType == terrainType))
-				i++;
+				count++;
 		}
-		return i;
+		return count;
 	}
 
 	static bool TypeContains(MatchType mt, MatchType contains)
@@ -221,10 +221,10 @@ public class TilePicker
 
 	static MatchType CombineTypes(params MatchType[] combine)
 	{
-		MatchType tmt = MatchType.None;
+		MatchType combined = MatchType.None;
 		foreach (MatchType mt in combine)
-			tmt |= mt;
-		return tmt;
+			combined |= mt;
+		return combined;
 	}
 
 	static MatchType PickType(int value, MatchType negativeType, MatchType positiveType)
@@ -260,22 +260,22 @@ public class TilePicker
 		if (TypeContains(ceilingType, MatchType.Top))
 		{
 			// if there is also something BELOW it, make an underwall
-			int cn =  CountNeighbours(tileX, tileZ, layer, TerrainType.none);
+			int neighbourCount =  CountNeighbours(tileX, tileZ, layer, TerrainType.none);
 
 			// Bottom is set only when there is a lower layer.
 			if (TypeContains(ceilingType, MatchType.Bottom) && 
-				CountNeighbours(tileX, tileZ, lowerLayer, TerrainType.none) != cn)
+				CountNeighbours(tileX, tileZ, lowerLayer, TerrainType.none) != neighbourCount)
 			{
 				spb = "at bottom of wall";
 				return options.wallTrimSet;
 			}
 
-			int cscn = CountSurroundings(tileX, tileZ, upperLayer, TerrainType.none);
-			int csn = CountSurroundings(tileX, tileZ, layer, TerrainType.none);
+			int upperSurroundCount = CountSurroundings(tileX, tileZ, upperLayer, TerrainType.none);
+			int surroundCount = CountSurroundings(tileX, tileZ, layer, TerrainType.none);
 
 			// The same surrounding count above and on this layer is read as the wall carrying
 			// straight up.
-			if (cscn == csn)
+			if (upperSurroundCount == surroundCount)
 			{
 				spb = "on top of something, with something above";
 				return options.wallSet;
