@@ -173,8 +173,7 @@ public class MapOptions : ScriptableObject
 	public static MapOptions GetOptions(string optLabel)
 	{
 		AssetStorage _s = Resources.Load<AssetStorage>(ResourcePaths.optionsStorage);
-		MapOptions _o = (MapOptions)_s.GetAsset(optLabel);
-		return _o;
+		return (MapOptions)_s.GetAsset(optLabel);
 	}
 
 	/// <summary>

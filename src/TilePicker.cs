@@ -46,8 +46,7 @@ public class TilePicker
 
 		// The chosen type is kept in lastTileType so callers can read it after the call.
 		lastTileType = PickTileTypeBasedOnMatchType(mt, meshSet);
-		Tile tile = meshSet.GetByTileType(lastTileType);
-		return tile;
+		return meshSet.GetByTileType(lastTileType);
 	}
 
 	public static MatchType ScanSurroundings(MatchType mt, int tileX, int tileZ, Layer layer)
