@@ -58,13 +58,9 @@ public class MapMerger
 		// list.
 		int count = vertices.Count;
 		List<int> removeIndices;
-		List<int> sortedIndices = new List<int>();
-		List<Vector3> _v = new List<Vector3>();
-		_v.AddRange(vertices);
 		for (int i = 0; i < count; i++)
 		{
 			removeIndices = FindNearVertices(i, vertices, mergeDist);
-			sortedIndices.AddRange(removeIndices);
 			if (removeIndices.Count > 0)
 			{
 				RemoveByIndex(ref vertices, ref normals, removeIndices);
