@@ -73,9 +73,9 @@ public class PSettings : ScriptableObject
 		Vector3 _newDimension = MyMath.AdjustVector3(MyMath.AdjustVector3(_transformedSize, Mathf.Abs), Mathf.Round);
 
 		SetSize((int)_newDimension.x, (int)_newDimension.z);
-		Vector3 _cmp = transform.TransformVector(meshBounds.center);
+		Vector3 _transformedCenter = transform.TransformVector(meshBounds.center);
 		_newDimension *= 0.5f;
-		Vector3 _c = MyMath.AdjustVector3(_newDimension - _cmp, Mathf.Floor);
+		Vector3 _c = MyMath.AdjustVector3(_newDimension - _transformedCenter, Mathf.Floor);
 		center = new Vector2(_c.x, _c.z);
 	}
 
