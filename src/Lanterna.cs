@@ -196,19 +196,19 @@ public class Lanterna : Player {
 			EffectManager.BeginRecording();
 			
 			//Hat Top rotation
-			Effect end = EffectManager.AddEffect(hat, "MBehaviour", "eulerX");
-			end.motion.DefineAsSinMotion_Timed(5f, 0.2f, 4f);
-			end.complete.DefineAsTimeLimit();
+			Effect effect = EffectManager.AddEffect(hat, "MBehaviour", "eulerX");
+			effect.motion.DefineAsSinMotion_Timed(5f, 0.2f, 4f);
+			effect.complete.DefineAsTimeLimit();
 			
 			//Scale up the flame repellant
 			rTransform.localScale = Vector3.zero;
-			end = EffectManager.AddEffect(rTransform, "MBehaviour", "scaleX");
-			end.targetIsRelative = false; end.setValueAbsolutely = true;
-			end.motion.DefineAsApproachMotion_Timed(1f, 0.125f);
-			end.complete.DefineAsTimeLimit();
+			effect = EffectManager.AddEffect(rTransform, "MBehaviour", "scaleX");
+			effect.targetIsRelative = false; effect.setValueAbsolutely = true;
+			effect.motion.DefineAsApproachMotion_Timed(1f, 0.125f);
+			effect.complete.DefineAsTimeLimit();
 			// Y and Z imitate X so the repellant scales uniformly.
-			EffectManager.AddImitator(end, "scaleY");
-			EffectManager.AddImitator(end, "scaleZ");
+			EffectManager.AddImitator(effect, "scaleY");
+			EffectManager.AddImitator(effect, "scaleZ");
 			
 			//End recording
 			EffectManager.EndRecording();
@@ -245,10 +245,10 @@ public class Lanterna : Player {
 			EffectManager.AddImitator(repOut, "scaleZ");
 			
 			//Squish downward
-			Effect end = EffectManager.AddEffect(body, "MBehaviour", "scaleY");
-			end.targetIsRelative = false;
-			end.motion.DefineAsSinMotion_Timed(-0.35f, 0.2f, 1f);
-			end.complete.DefineAsTimeLimit();
+			Effect squish = EffectManager.AddEffect(body, "MBehaviour", "scaleY");
+			squish.targetIsRelative = false;
+			squish.motion.DefineAsSinMotion_Timed(-0.35f, 0.2f, 1f);
+			squish.complete.DefineAsTimeLimit();
 			
 			//End recording
 			EffectManager.EndRecording();
